@@ -102,9 +102,7 @@ namespace Lanrovik.General
 
             if (coMatch.Success)
             {                
-                // Clear also resets FullMove, HalfMove and SideToMove, so those are lost on every
-                // successful parse.
-                Clear();
+                ClearMove();
 
                 if (coMatch.Groups[_CASTLE_K].Length > 0)
                 {

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Lanrovik.Imaging.Draw;
-using Lanrovik.Console;
 
 namespace Lanrovik.Imaging {
 	/// <summary> Drawable is interface to some classes which can be drawn and or scalled. </summary> 

@@ -1,8 +1,7 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
-using Lanrovik.General.Chess;
-using Lanrovik.Console;
+using static Lanrovik.General.Chess;
 
 namespace Lanrovik.Parsers {
 	/// <summary> Parsers for chess data. 

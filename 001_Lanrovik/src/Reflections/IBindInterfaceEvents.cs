@@ -1,5 +1,4 @@
 using System;
-using Lanrovik.Console;
 
 namespace Lanrovik.Reflections {
 	/// <summary> Event interface for FireBindEvents </summary>

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections;
 
 using Lanrovik.Reflections;
-using Lanrovik.Console;
 
 namespace Lanrovik.Threading {
 	/// <summary> File Interface </summary>

@@ -1,6 +1,6 @@
 using System;
 using Lanrovik;
-using Lanrovik.General.Chess;
+using static Lanrovik.General.Chess;
 
 namespace Lanrovik.Validation
 {

@@ -1,7 +1,6 @@
 using System;
-using Lanrovik.General.Chess;
+using static Lanrovik.General.Chess;
 using Lanrovik.Parsers;
-using Lanrovik.Console;
 
 namespace Lanrovik.Validation {
 	/// <summary> Validation delegates for piece validation </summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using Lanrovik.General.Chess;
+using static Lanrovik.General.Chess;
 
 namespace Lanrovik.Validation
 {

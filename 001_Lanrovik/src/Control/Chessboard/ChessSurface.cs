@@ -6,7 +6,7 @@ namespace Lanrovik.Control.Chessboard
 	using System.Resources;
 	using System.Windows.Forms;
 
-	using Lanrovik.General.Chess;
+	using static Lanrovik.General.Chess;
 	using Lanrovik.Parsers;
 	using Lanrovik.Control.Helper;
 	using Lanrovik.Validation;

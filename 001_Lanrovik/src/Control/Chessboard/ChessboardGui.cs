@@ -1,8 +1,7 @@
 using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
-using Lanrovik.Console;
-using Lanrovik.General.Chess;
+using static Lanrovik.General.Chess;
 using Lanrovik.General.Handle;
 using Lanrovik.Imaging;
 using Lanrovik.Imaging.Draw;

@@ -7,7 +7,6 @@ namespace Lanrovik.Control.Chessboard
 	using Lanrovik.Imaging;
 	using Lanrovik.Imaging.Draw;
 	using Lanrovik.General.Handle;
-	using Lanrovik.General.Pgn;
 
 	/// <summary>
 	/// A layer for drawing

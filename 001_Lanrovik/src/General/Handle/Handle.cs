@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Lanrovik.Console;
 
 namespace Lanrovik.General.Handle {
 	/// <summary> Delegates for drag and drop. </summary>

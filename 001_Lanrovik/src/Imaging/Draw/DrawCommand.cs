@@ -7,6 +7,8 @@ using Lanrovik.General.Handle;
 
 namespace Lanrovik.Imaging.Draw
 {
+    using Control = System.Windows.Forms.Control;
+
     #region DrawingClass
 
     public abstract partial class DrawOnMouseEvents : Disposable, IMouseEvents, IDrawable

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Lanrovik.Console;
 namespace Lanrovik.Imaging.Draw {
 	/// <summary>
 	/// A value type, so each assignment copies it and changes to a copy never reach the original.

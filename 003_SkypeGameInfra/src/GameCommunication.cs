@@ -59,6 +59,29 @@ namespace SkypeGameInfra
         string opponentHandle;
         string opponentName;
 
+        /// <summary>
+        /// Attaches to Skype and creates the application of that name. The caller subscribes the
+        /// events and then sets StatusText, which writes the first status.
+        /// </summary>
+        public GameCommunication(string applicationName)
+        {
+            appName = applicationName;
+            skype = new SKYPE4COMLib.Skype();
+            skype.ApplicationStreams += skype_ApplicationStreams;
+            skype.ApplicationReceiving += skype_ApplicationReceiving;
+            try
+            {
+                skype.Attach(SKYPE_ATTACH_PROTOCOL, SKYPE_ATTACH_WAIT);
+                app = skype.get_Application(appName);
+                app.Create();
+                state = ConnectionStates.SKYPE_CONNECTED;
+            }
+            catch (Exception)
+            {
+                state = ConnectionStates.SKYPE_FAILED;
+            }
+        }
+
         public bool InviteOpponent(string skypeUsername)
         {
             return InviteOpponent(skypeUsername, "");

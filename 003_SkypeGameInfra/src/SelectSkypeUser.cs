@@ -13,11 +13,12 @@ namespace SkypeGameInfra
         }
 
         /// <summary>
-        /// A double-click picks the clicked contact and hides the form, which ends ShowDialog.
+        /// A double-click picks the clicked contact and hides the form, which ends ShowDialog with OK.
         /// </summary>
         private void axSkypeContactList1_DoubleClickEvent(object sender, AxSKYPECONTACTSLib._DSkypeContactListEvents_DoubleClickEvent e)
         {
             selectedUser = ((SKYPE4COMLib.IUser) e.user).Handle;
+            this.DialogResult = DialogResult.OK;
             this.Hide();
         }
 

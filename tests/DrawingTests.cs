@@ -25,7 +25,7 @@ namespace Tests
             Size size = new Size(20, 20);
             using (SquareImageList frame = new SquareImageList(Color.Red, size, 4f))
             {
-                Assert.Equal(1, frame.SquareImages.Images.Count);
+                Assert.Single(frame.SquareImages.Images);
                 Bitmap image = Image(frame.SquareImages, 0);
                 Assert.Equal(Color.Red.ToArgb(), image.GetPixel(2, 10).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), image.GetPixel(10, 10).ToArgb());    // magenta is transparent

@@ -23,11 +23,6 @@ namespace SKYPE4COMLib
             get { return coName; }
         }
 
-        internal Skype Skype
-        {
-            get { return coSkype; }
-        }
-
         /// <summary>
         /// A copy of the open streams.
         /// </summary>

@@ -117,6 +117,26 @@ namespace Tests
         }
 
         [Fact]
+        public void ConsoleReaderEndsWithTheOutputOfAnEndedProcess()
+        {
+            System.Diagnostics.Process process = new System.Diagnostics.Process();
+            process.StartInfo = new System.Diagnostics.ProcessStartInfo("/bin/sh", "-c \"echo one:two\"");
+            process.StartInfo.RedirectStandardOutput = true;
+            process.StartInfo.UseShellExecute = false;
+            process.Start();
+            process.WaitForExit();
+            ConsoleReader reader = new ConsoleReader(process);
+            object[] values = new object[1];
+            List<string> chunks = new List<string>();
+            for (int i = 0; i < 5 && reader.Read(); i++)
+            {
+                reader.GetValues(values);
+                chunks.Add((string)values[0]);
+            }
+            Assert.Equal(new[] { "one:", "two\n" }, chunks);
+        }
+
+        [Fact]
         public void UnmatchedOutputIsInformationAndAddCommandKnowsTheSections()
         {
             Recorder recorder = new Recorder();

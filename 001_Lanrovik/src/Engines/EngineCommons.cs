@@ -99,34 +99,28 @@ namespace Lanrovik.Engines
         {
             // A chunk ends at a newline or a colon, and the terminator is kept in the returned
             // text; reading a colon ends the chunk so prompts without a newline are delivered at
-            // once.
-            if (!coProcess.HasExited)
+            // once. Returns true only for a new chunk and false once the output has ended; text
+            // after the last terminator is then not delivered.
+            while (coProcess.StandardOutput.Read(buffer, 0, 1) == 1)
             {
-                while (coProcess.StandardOutput.Read(buffer, 0, 1) == 1)
+                if (buffer[0] == (char)10)
                 {
-                    if (buffer[0] == (char)10)
-                    {
-                        coBuilder.Append(buffer[0]);
-                        values[0] = coBuilder.ToString();
-                        coBuilder.Length = 0;
-                        break;
-                    }
-                    else if (buffer[0] == (char)':')
-                    {
-                        coBuilder.Append(buffer[0]);
-                        values[0] = coBuilder.ToString();
-                        coBuilder.Length = 0;
-                        break;
-                    }
-                    else
-                        coBuilder.Append(buffer[0]);
-
-                    if (coProcess.HasExited) break;
+                    coBuilder.Append(buffer[0]);
+                    values[0] = coBuilder.ToString();
+                    coBuilder.Length = 0;
+                    return (true);
                 }
+                else if (buffer[0] == (char)':')
+                {
+                    coBuilder.Append(buffer[0]);
+                    values[0] = coBuilder.ToString();
+                    coBuilder.Length = 0;
+                    return (true);
+                }
+                else
+                    coBuilder.Append(buffer[0]);
             }
-            // Returns false once the process has exited; text still in the builder then is not
-            // delivered, and values[0] keeps the previous chunk if nothing completed.
-            return !coProcess.HasExited;
+            return (false);
         }
 
         public void Close()

@@ -171,6 +171,13 @@ namespace Tests
                 Assert.Equal(Color.Red.ToArgb(), image.GetPixel(3, 200).ToArgb());
                 Assert.Equal(Color.Red.ToArgb(), image.GetPixel(412, 412).ToArgb());
             }
+            // At 500 pixels the squares are 60 wide and end at 488, where the frame begins.
+            surface.Square = new Rectangle(0, 0, 500, 500);
+            using (Bitmap image = surface.ChessImage())
+            {
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(490, 250).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), image.GetPixel(250, 490).ToArgb());
+            }
 
             surface.ColorSquares(Color.Yellow, Color.Blue);
             Assert.Equal(Color.Yellow, surface.WhiteColor);

@@ -72,12 +72,15 @@ namespace Lanrovik.Control.Chessboard
 		#region - class Methods
 
 		/// <summary>
-		/// Lays the frame out again for the current Square and width: top, bottom, left, right
+		/// Lays the frame out again for the current Square and width: top, bottom, left, right.
+		/// The frame lies around eight whole squares, so any remainder of Square is left outside.
 		/// </summary>
 		public void GenerateBoarders()
 		{
 			Rectangle s = Square;
 			int w = coBoarderWidth;
+			int side = (s.Height - 2 * w) / 8 * 8 + 2 * w;
+			s.Size = new Size(side, side);
 			coBoarders = new Rectangle[] {
 				new Rectangle(s.X, s.Y, s.Width, w),
 				new Rectangle(s.X, s.Bottom - w, s.Width, w),

@@ -6,12 +6,14 @@ namespace Lanrovik.Control.Chessboard
 	{
 		/// <summary>
 		/// Fits the board inside the frame: the board square is the Square less the frame on
-		/// each side; the frame and the squares are laid out again and redrawn.
+		/// each side, cut down to a whole multiple of 8; the frame and the squares are laid out
+		/// again and redrawn.
 		/// </summary>
 		private void AdjustForBoarder()
 		{
 			int width = BoarderLayer.BoarderWidth;
-			coBoardSquare = new Rectangle(Square.X + width, Square.Y + width, Square.Width - 2 * width, Square.Height - 2 * width);
+			int side = (Square.Height - 2 * width) / 8 * 8;
+			coBoardSquare = new Rectangle(Square.X + width, Square.Y + width, side, side);
 
 			BoarderLayer.GenerateBoarders();
 			GenerateBoard();

@@ -35,7 +35,7 @@ namespace Tests
                 Game.StatusChanged += (s, e) => Log.Add("Status:" + e.Message);
                 Game.InvitationReceived += (s, e) =>
                 {
-                    Log.Add("Invited:" + e.Message);
+                    Log.Add("Invited:" + e.Message + ":" + Status);
                     if (Accepts) Game.AcceptGame("you play black");
                     else Game.DeclineGame("busy");
                 };
@@ -68,7 +68,7 @@ namespace Tests
             Assert.Contains("Status:Inviting Bob Jones to a game ...", alice.Log);
             Assert.Contains("Status:Waiting for Bob Jones to accept ...", alice.Log);
             Assert.Contains("Accepted:you play black", alice.Log);
-            Assert.Contains("Invited:alice", bob.Log);
+            Assert.Contains("Invited:alice:Invited to game by Alice Smith", bob.Log);
             Assert.Equal(States.GAME_MY_MOVE, alice.Game.State);
             Assert.Equal(States.GAME_OPPONENT_MOVE, bob.Game.State);
             Assert.Equal("Playing with Bob Jones, your move", alice.Status);

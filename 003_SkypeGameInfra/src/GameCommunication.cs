@@ -318,6 +318,7 @@ namespace SkypeGameInfra
                             stream = s;
                             ans.Type = ApplicationMessage.MessageType.INVITE_ACK;
                             stream.Write(ans.ToString());
+                            writeStatus();
                             InvitationReceived((object) this, new StringEventArgs(opponentHandle));
                             return;
                         }

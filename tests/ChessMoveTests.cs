@@ -33,6 +33,12 @@ namespace Tests
             move.Parse("O-O");
             Assert.True(move.CastleKingside);
             Assert.Equal("O-O", move.ToString());
+
+            // Text before the move is skipped; text without a move is no move.
+            Assert.True(move.Parse("12.e4"));
+            Assert.Equal("e4", move.Move);
+            Assert.False(move.Parse("resigns"));
+            Assert.Equal("", move.Move);
         }
 
         [Fact]

@@ -71,16 +71,16 @@ namespace Tests
                 engine.SetBoard(Start);
                 engine.Move("e2e5");
                 Assert.True(recorder.WaitFor("IllegalMove", "^Illegal move"), "IllegalMove");
-                // The engine thinks ten seconds a move; once it shows its thinking, Force makes it
-                // move at once.
+                // Pondering is switched on and off; the engine thinks two seconds a move, and Force
+                // leaves it playing neither side.
                 engine.Ponder(true);
-                Assert.True(recorder.WaitFor("Information", "^post on"), "post on");
+                Assert.True(recorder.WaitFor("Information", "^pondering on"), "pondering on");
                 engine.Move("e2e4");
-                Assert.True(recorder.WaitFor("Analysis", Thinking), "thinking");
+                Assert.True(recorder.WaitFor("MakeMove", "^[a-h][1-8][a-h][1-8]$"), "MakeMove");
                 engine.Force();
-                Assert.True(recorder.WaitFor("MakeMove", "^[a-h][1-8][a-h][1-8]$", 5), "MakeMove");
+                Assert.True(recorder.WaitFor("Information", "^you play both"), "force");
                 engine.Ponder(false);
-                Assert.True(recorder.WaitFor("Information", "^post off"), "post off");
+                Assert.True(recorder.WaitFor("Information", "^pondering off"), "pondering off");
 
                 engine.Analyze(true);
                 Assert.True(engine.IsAnalyzing());
@@ -93,6 +93,18 @@ namespace Tests
                 Assert.False(engine.IsRunning());
                 engine.Start();
                 Assert.True(engine.IsRunning());
+
+                // The engine quits on its own while analysing; once started again it analyses anew.
+                engine.Analyze(true);
+                Assert.True(recorder.WaitFor("Analysis", Thinking), "Analysis before quit");
+                engine.Move("quit");
+                for (int i = 0; i < 250 && engine.IsRunning(); i++) Thread.Sleep(20);
+                Assert.False(engine.IsRunning());
+                Assert.True(recorder.WaitFor("Information", "^Good bye"), "Good bye");
+                engine.Stop();
+                engine.Start();
+                engine.Analyze(true);
+                Assert.True(recorder.WaitFor("Analysis", Thinking), "Analysis after a restart");
             }
             finally
             {
@@ -146,9 +158,9 @@ namespace Tests
             engine.processRow(null, new object[] { "tellics set 1 engine\n" });
             Assert.True(recorder.WaitFor("TellIcs", "^set 1 engine"), "TellIcs");
 
-            Assert.True(engine.AddCommand("EngineMove", null));
-            Assert.False(engine.AddCommand("EngineTellOpponent", null));
-            engine.processRow(null, new object[] { "move g8f6\n" });
+            Assert.True(engine.AddCommand("EngineMove", "^play (\\S+)"));
+            Assert.False(engine.AddCommand("EngineTellOpponent", "^tell (.*)"));
+            engine.processRow(null, new object[] { "play g8f6\n" });
             Assert.True(recorder.WaitFor("MakeMove", "^g8f6$"), "MakeMove");
         }
 

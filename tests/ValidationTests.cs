@@ -65,6 +65,12 @@ namespace Tests
             Assert.Equal("Qxf7#", validation.Notation);
             Assert.Equal("4.Qxf7#", validation.FullNotation);
             Assert.Contains("Mated", recorder.Events);
+
+            // A new board starts with white to move, and moves keep every rotated board in step
+            // with the same position set by FEN.
+            validation.NewBoard();
+            Assert.True(validation.Move("e4"));
+            Assert.Equal(Game(validation.FenNotation, null).GetPosition(true).RotatedL90, validation.GetPosition(true).RotatedL90);
         }
 
         [Fact]
@@ -141,6 +147,12 @@ namespace Tests
             Assert.True(validation.Move(Pieces.WhitePawn, "a7", "a8"));
             Assert.Contains("Promotion a8", recorder.Events);
             Assert.Equal("N7/8/8/8/8/8/8/2k1K3 b - - 0 1", validation.FenNotation);
+
+            // A refused promotion leaves nothing behind for the next move.
+            validation.FenNotation = "8/P7/8/8/8/8/8/2k1K3 w - - 0 1";
+            Assert.False(validation.Move("b8=Q"));
+            Assert.True(validation.Move(Pieces.WhiteKing, "e1", "e2"));
+            Assert.Equal("8/P7/8/8/8/8/4K3/2k5 b - - 1 1", validation.FenNotation);
         }
 
         [Fact]
@@ -156,6 +168,23 @@ namespace Tests
             validation.FenNotation = "7k/8/5Q2/8/8/8/8/K7 w - - 0 1";
             Assert.True(validation.Move("Qf7"));
             Assert.Contains("StaleMated", recorder.Events);
+
+            // Stalemate with pieces that only their own pieces block.
+            recorder.Events.Clear();
+            validation.FenNotation = "6bk/5p1p/5P1P/8/8/8/8/K7 w - - 0 1";
+            Assert.True(validation.Move("Ka2"));
+            Assert.Contains("StaleMated", recorder.Events);
+            // No stalemate while the pinned rook can still move along the pin.
+            recorder.Events.Clear();
+            validation.FenNotation = "7k/7r/8/8/8/8/8/K5RR w - - 0 1";
+            Assert.True(validation.Move("Ka2"));
+            Assert.Equal(new[] { "Before a1a2", "Free", "MOVE a1 a2 None", "Redraw", "After a1a2" }, recorder.Events);
+            // No mate while the checking pawn can be taken en passant by the first of two pawns.
+            recorder.Events.Clear();
+            validation.FenNotation = "7k/3p4/2p5/4P3/4K3/8/2n4P/3r1r2 b - - 0 1";
+            Assert.True(validation.Move("d5"));
+            Assert.Equal("d5+", validation.Notation);
+            Assert.True(validation.Move("exd6"));
         }
 
         [Fact]

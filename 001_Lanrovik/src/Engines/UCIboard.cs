@@ -238,55 +238,55 @@ namespace Lanrovik.Engines {
       bool retValue = false;
       switch (commandName) {
         case "EngineMove":
-          ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineMove));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineMove)));
           retValue = true;
           break;
         case "EngineIllegalMove":
-          ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineIllegalMove));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineIllegalMove)));
           retValue = true;
           break;
         case "EngineError":
-          ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineError));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineError)));
           retValue = true;
           break;
         case "EngineResults":
-          ConfigureCommand(commandName, false, new Command.ConsumerEventHandler(EngineResults));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, false, new Command.ConsumerEventHandler(EngineResults)));
           retValue = true;
           break;
         case "EngineOfferDraw":
-          ConfigureCommand(commandName, false, new Command.ConsumerEventHandler(EngineOfferDraw));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, false, new Command.ConsumerEventHandler(EngineOfferDraw)));
           retValue = true;
           break;
         case "EngineInfo":
-          ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineInfo));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineInfo)));
           retValue = true;
           break;
         case "EngineTellOthers":
-          ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineTellOthers));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineTellOthers)));
           retValue = true;
           break;
         case "EngineTellAll":
-          ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineTellAll));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineTellAll)));
           retValue = true;
           break;
         case "EngineTellUser":
-          ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineTellUser));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineTellUser)));
           retValue = true;
           break;
         case "EngineTellUserError":
-          ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineTellUserError));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineTellUserError)));
           retValue = true;
           break;
         case "EngineAskUser":
-          ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineAskUser));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineAskUser)));
           retValue = true;
           break;
         case "EngineTellIcs":
-          ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineTellIcs));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineTellIcs)));
           retValue = true;
           break;
         case "EngineAnalysis":
-          ConfigureCommand(commandName, false, new Command.ConsumerEventHandler(EngineAnalysis));
+          coManager.Add(new Command(regularEx, RegexOptions.Compiled, false, new Command.ConsumerEventHandler(EngineAnalysis)));
           retValue = true;
           break;
       }
@@ -373,9 +373,8 @@ namespace Lanrovik.Engines {
           Analyze(false);
           coEngine.StandardInput.WriteLine("quit");
           coEngine.StandardInput.Flush();
-          // HasExited is checked straight after the flush, with no wait. An engine that has not
-          // finished exiting by then is killed.
-          if (!coEngine.HasExited) {
+          // The engine gets a second to exit on "quit"; one that has not exited by then is killed.
+          if (!coEngine.WaitForExit(1000)) {
             coEngine.Kill();
           }
         }
@@ -384,7 +383,8 @@ namespace Lanrovik.Engines {
         // Ok, swallow the exception because the process may have died.
       } finally {
         // The fields are cleared even when writing to the engine fails. IsRunning then returns
-        // false, and a later Start builds a fresh process.
+        // false, and a later Start builds a fresh process that is not analyzing.
+        coAnalyzing = false;
         coEngine = null;
         coInfo = null;
         coReader = null;
@@ -409,8 +409,7 @@ namespace Lanrovik.Engines {
     //
     public void Ponder(bool turnOn) {
       if (IsRunning()) {
-        // "post" and "nopost" are written here, the same commands that Analyze sends.
-        coEngine.StandardInput.WriteLine(turnOn ? "post" : "nopost");
+        coEngine.StandardInput.WriteLine(turnOn ? "hard" : "easy");
         coEngine.StandardInput.Flush();
       }
     }
@@ -418,7 +417,7 @@ namespace Lanrovik.Engines {
     // Puts the chess engine into force.
     public void Force() {
       if (IsRunning()) {
-        coEngine.StandardInput.WriteLine("?");
+        coEngine.StandardInput.WriteLine("force");
         coEngine.StandardInput.Flush();
       }
     }
@@ -429,9 +428,8 @@ namespace Lanrovik.Engines {
     //
     public void Analyze(bool turnOn) {
       if (IsRunning()) {
-        // The flag stops a repeated call with the same value from sending the commands again. The
-        // flag only changes while the engine is running, so calls made while it is stopped leave
-        // it as it was.
+        // The flag stops a repeated call with the same value from sending the commands again. Here
+        // it only changes while the engine is running; Stop clears it.
         if (coAnalyzing && turnOn == false) {
           coAnalyzing = false;
           

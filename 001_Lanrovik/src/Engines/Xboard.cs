@@ -147,65 +147,64 @@ private void ConfigureCommand(string section, bool isCommand, Command.ConsumerEv
     }
 }
 
-//Adds the commands of the config section named after an event.
+//Adds a command with the given regular expression for the event of that name.
 public bool AddCommand(string commandName, string regularEx)
 {
-    // Each call loads the whole section again, so calling twice for one name registers its
-    // patterns twice. Any other name returns false, EngineTellOpponent and EngineTellIcsNoAlias
-    // included.
+    // Each call adds regularEx once more. Any other name returns false, EngineTellOpponent and
+    // EngineTellIcsNoAlias included.
     bool added = false;
     switch(commandName)
     {
     	case "EngineMove":
-    		ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineMove.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineMove.Invoke)));
     		added = true;
     		break;
     	case "EngineIllegalMove":
-    		ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineIllegalMove.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineIllegalMove.Invoke)));
     		added = true;
     		break;
     	case "EngineError":
-    		ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineError.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineError.Invoke)));
     		added = true;
     		break;
     	case "EngineResults":
-    		ConfigureCommand(commandName, false, new Command.ConsumerEventHandler(EngineResults.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, false, new Command.ConsumerEventHandler(EngineResults.Invoke)));
     		added = true;
     		break;
     	case "EngineOfferDraw":
-    		ConfigureCommand(commandName, false, new Command.ConsumerEventHandler(EngineOfferDraw.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, false, new Command.ConsumerEventHandler(EngineOfferDraw.Invoke)));
     		added = true;
     		break;
     	case "EngineInfo":
-    		ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineInfo.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineInfo.Invoke)));
     		added = true;
     		break;
     	case "EngineTellOthers":
-    		ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineTellOthers.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineTellOthers.Invoke)));
     		added = true;
     		break;
     	case "EngineTellAll":
-    		ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineTellAll.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineTellAll.Invoke)));
     		added = true;
     		break;
     	case "EngineTellUser":
-    		ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineTellUser.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineTellUser.Invoke)));
     		added = true;
     		break;
     	case "EngineTellUserError":
-    		ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineTellUserError.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineTellUserError.Invoke)));
     		added = true;
     		break;
     	case "EngineAskUser":
-    		ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineAskUser.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineAskUser.Invoke)));
     		added = true;
     		break;
     	case "EngineTellIcs":
-    		ConfigureCommand(commandName, true, new Command.ConsumerEventHandler(EngineTellIcs.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, true, new Command.ConsumerEventHandler(EngineTellIcs.Invoke)));
     		added = true;
     		break;
     	case "EngineAnalysis":
-    		ConfigureCommand(commandName, false, new Command.ConsumerEventHandler(EngineAnalysis.Invoke));
+    		coManager.Add(new Command(regularEx, RegexOptions.Compiled, false, new Command.ConsumerEventHandler(EngineAnalysis.Invoke)));
     		added = true;
     		break;
     }
@@ -302,9 +301,8 @@ public bool AddCommand(string commandName, string regularEx)
 		    //		to the Xboard interface.
 		    coEngine.StandardInput.WriteLine("quit");
 		    coEngine.StandardInput.Flush();
-		    // Kill runs whenever the process has not exited at this check; nothing waits for the
-		    // engine to act on quit.
-		    if(!coEngine.HasExited)
+		    // The engine gets a second to act on quit; Kill runs only if it has not exited by then.
+		    if(!coEngine.WaitForExit(1000))
 		    {
 		        coEngine.Kill();
 		    }
@@ -317,7 +315,8 @@ public bool AddCommand(string commandName, string regularEx)
 	    finally
 	    {
 		// These are cleared even when quit or Kill throws, so IsRunning reports false afterwards
-		// and Start can launch a new process.
+		// and Start can launch a new process that is not analyzing.
+		coAnalyzing = false;
 		coEngine = null;
 		coInfo = null;
 		coReader = null;
@@ -339,9 +338,9 @@ public bool AddCommand(string commandName, string regularEx)
 	    if(IsRunning())
 	    {
 		if(turnOn)
-		    coEngine.StandardInput.WriteLine("post");
+		    coEngine.StandardInput.WriteLine("hard");
 		else
-		    coEngine.StandardInput.WriteLine("nopost");
+		    coEngine.StandardInput.WriteLine("easy");
 
 		coEngine.StandardInput.Flush();
 	    }
@@ -351,8 +350,7 @@ public bool AddCommand(string commandName, string regularEx)
 	{
 	    if(IsRunning())
 	    {
-		// "?" asks the engine to move now.
-		coEngine.StandardInput.WriteLine("?");
+		coEngine.StandardInput.WriteLine("force");
 		coEngine.StandardInput.Flush();
 	    }
 	}
@@ -365,8 +363,8 @@ public bool AddCommand(string commandName, string regularEx)
 	{
 	    if(IsRunning())
 	    {
-		// Repeated calls with the same value send nothing. coAnalyzing changes only while the
-		// engine runs.
+		// Repeated calls with the same value send nothing. Here coAnalyzing changes only while
+		// the engine runs; Stop clears it.
 		if(coAnalyzing && !turnOn)
 		{
 		    coAnalyzing = false;

@@ -48,9 +48,10 @@ namespace Lanrovik.General
         public ChessMove()
         {
             // Queenside castling is tried before kingside so "O-O-O" is not read as "O-O". Every
-            // group is optional, so Match can succeed on an empty match anywhere in the input;
-            // Success alone does not prove a move was found.
+            // group is optional; the lookahead lets a match start only where castling or a move
+            // that reaches a square begins, so text before the move, such as "12.", is skipped.
             coMoves = new Regex(
+                "(?=[Oo0]-[Oo0]|[KQRBNa-h1-8x]*[a-h][1-8])" +
                 "([Oo0]-[Oo0]-[Oo0])?([Oo0]-[Oo0])?" +
                 "([KQRBN]?)(x)?([a-h]?[1-8]?x)?([a-h]?[1-8]?)([a-h][1-8])?" +
                 "(=[QRBN])?([+#])?([!?]*)?", RegexOptions.Compiled);
@@ -100,9 +101,10 @@ namespace Lanrovik.General
         {
             Match coMatch =  coMoves.Match(chessmove);
 
+            // Text that holds no move leaves a blank move behind, not the previous one.
+            ClearMove();
             if (coMatch.Success)
             {                
-                ClearMove();
 
                 if (coMatch.Groups[_CASTLE_K].Length > 0)
                 {

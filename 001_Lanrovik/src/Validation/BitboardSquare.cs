@@ -60,6 +60,16 @@ namespace Lanrovik.Validation
         }
 
         /// <summary>
+        /// The square's bit in the board turned by 90 degrees the other way.
+        /// </summary>
+        public ulong L90Mask()
+        {
+            int row = coSquare / 8;
+            int colm = coSquare % 8;
+            return 1UL << (8 * (7 - colm) + 7 - row);
+        }
+
+        /// <summary>
         /// The square's bit in the board turned by 45 degrees along the a1-h8 diagonals.
         /// </summary>
         public ulong A1H8Mask()

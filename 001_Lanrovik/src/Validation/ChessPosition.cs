@@ -258,6 +258,8 @@ namespace Lanrovik.Validation
             RotatedA1H8 |= to.A1H8Mask();
             RotatedR90 &= ~from.R90Mask();
             RotatedR90 |= to.R90Mask();
+            RotatedL90 &= ~from.L90Mask();
+            RotatedL90 |= to.L90Mask();
         }
 
         /// <summary>
@@ -297,6 +299,7 @@ namespace Lanrovik.Validation
             RotatedA8H1 |= to.A8H1Mask();
             RotatedA1H8 |= to.A1H8Mask();
             RotatedR90 |= to.R90Mask();
+            RotatedL90 |= to.L90Mask();
         }
 
         /// <summary>
@@ -312,6 +315,7 @@ namespace Lanrovik.Validation
             RotatedA8H1 &= ~square.A8H1Mask();
             RotatedA1H8 &= ~square.A1H8Mask();
             RotatedR90 &= ~square.R90Mask();
+            RotatedL90 &= ~square.L90Mask();
         }
 
         /// <summary>

@@ -971,8 +971,27 @@ namespace Lanrovik.Validation
                         Attacked.Pinning = 0;
                     }
                 }
-                else if (attacked == 0 && enenemyPawnMoves == 0)
-                    Attacked.IsKingStaleMated = true;
+                else
+                {
+                    // Attacks skipped the pinned pieces; each may still move along the line
+                    // between its pinner and the king.
+                    ulong pinned = Attacked.Pinned;
+                    for (ulong bit = 0x8000000000000000; bit != 0; bit >>= 1)
+                    {
+                        if ((pinned & bit) != 0)
+                        {
+                            ulong line = DirectAttack(PinningPiece(bit, Attacker, Attacked, Attacking), Attacked.King);
+                            ulong pinnedPawnMoves;
+                            Attacked.Pinned = ~bit;
+                            attacked |= line & Attacks(Attacked, Attacker, Suppress.KINGS | Suppress.PAWNILLEGALATTACKS, out pinnedPawnMoves);
+                            enenemyPawnMoves |= line & pinnedPawnMoves;
+                        }
+                    }
+                    Attacked.Pinned = pinned;
+                    // Squares that hold the defender's own pieces are no moves.
+                    if ((attacked & ~Attacked.Board) == 0 && enenemyPawnMoves == 0)
+                        Attacked.IsKingStaleMated = true;
+                }
             }
 
             return Attacked.IsKingMated;
@@ -1030,6 +1049,7 @@ namespace Lanrovik.Validation
         static public ulong Attacks(ChessPosition Attacker, ChessPosition Attacked, Suppress suppress, out ulong pawnMoves)
           {
               ulong AllmyAttacks = 0;
+              ulong captureEnpassant = 0;
               ulong bit = 0x8000000000000000;
               pawnMoves = 0;
               while (bit != 0)
@@ -1069,9 +1089,12 @@ namespace Lanrovik.Validation
                                        AllmyAttacks |= PawnAttacks(bit, Attacker.Color);
                                    else
                                        AllmyAttacks |= Attacked.Board & PawnAttacks(bit, Attacker.Color);
-                                   // En passant targets are included whenever pawn attacks are,
-                                   // and this call also updates Attacker.CaptureEnpassant.
+                                   // En passant targets are included whenever pawn attacks are.
+                                   // Attacker.CaptureEnpassant keeps the target if any pawn
+                                   // scanned so far can capture en passant.
                                    AllmyAttacks |= PawnEnpassant(bit, Attacker, Attacked);
+                                   captureEnpassant |= Attacker.CaptureEnpassant;
+                                   Attacker.CaptureEnpassant = captureEnpassant;
                                }
                                if ((suppress & Suppress.PAWNMOVES) == 0)
                                    pawnMoves |= PawnMoves(bit, Attacker.Color, Attacker.Board, Attacked.Board);

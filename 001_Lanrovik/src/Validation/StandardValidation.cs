@@ -391,6 +391,7 @@ namespace Lanrovik.Validation {
             piece = (ChessPosition)coPieceTable[BLACKPIECES];
             piece.NewBoard();
             CurrentMove.Clear();
+            SideToMove = true;
         }
 
         public void ClearBoard() {
@@ -1045,6 +1046,8 @@ namespace Lanrovik.Validation {
                 }
                 if (fromSquare != null && toSquare != null)
                     valid = Move(bpie, fromSquare, toSquare);
+                // The promotion piece belongs to this move only, played or refused.
+                coPromotionPiece = Chess.Pieces.None;
             }
             else {
                 valid = true;

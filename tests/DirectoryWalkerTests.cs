@@ -38,11 +38,29 @@ namespace Tests
             walker.Recursive = true;
             walker.Search();
             Assert.Equal(new[] { "old-a.pgn", "dir sub", Path.Combine("sub", "old-c.pgn") }, found);
+
+            // A bare pattern searches the current folder.
+            found.Clear();
+            string current = Directory.GetCurrentDirectory();
+            try
+            {
+                Directory.SetCurrentDirectory(coRoot);
+                DirectoryWalker bare = new DirectoryWalker();
+                bare.FoundFileEvent += delegate (string name) { found.Add(Path.GetFileName(name)); };
+                bare.Search("*.txt", false);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(current);
+            }
+            Assert.Equal(new[] { "b.txt" }, found);
         }
 
         [Fact]
         public void FileRenamerRenamesTheFilesWhosePathHoldsTheText()
         {
+            Directory.CreateDirectory(Path.Combine(coRoot, "old-d"));
+            File.WriteAllText(Path.Combine(coRoot, "old-d", "old-e.pgn"), "");
             FileRenamer renamer = new FileRenamer();
             renamer.ReplaceText = "old-";
             renamer.ReplaceWith = "new-";
@@ -51,6 +69,7 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(coRoot, "sub", "new-c.pgn")));
             Assert.True(File.Exists(Path.Combine(coRoot, "b.txt")));
             Assert.False(File.Exists(Path.Combine(coRoot, "old-a.pgn")));
+            Assert.True(File.Exists(Path.Combine(coRoot, "old-d", "new-e.pgn")));
         }
     }
 }

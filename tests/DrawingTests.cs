@@ -103,6 +103,34 @@ namespace Tests
                 square.UpEvent(null, new MouseEventArgs(MouseButtons.Left, 1, 50, 70, 0));
                 Assert.False(square.IsDragging);
                 Assert.Equal(new Rectangle(10, 20, 40, 50), square.Finished);
+
+                // Drags up or left give the same box, which is hit, drawn, and handed to the
+                // balloon's settings.
+                DrawBalloon balloon = new DrawBalloon(form);
+                balloon.Settings = new GraphicSettings { Radius = 5, PenWidth = 1, BackColor = Color.Yellow };
+                DrawOnMouseEvents[] shapes = { square, new DrawCircle(form), balloon };
+                foreach (DrawOnMouseEvents shape in shapes)
+                {
+                    shape.DownEvent(null, new MouseEventArgs(MouseButtons.Left, 1, 10, 70, 0));
+                    shape.MoveEvent(null, new MouseEventArgs(MouseButtons.Left, 0, 50, 20, 0));
+                    shape.UpEvent(null, new MouseEventArgs(MouseButtons.Left, 1, 50, 20, 0));
+                    Assert.Equal(new Rectangle(10, 20, 40, 50), shape.Square);
+                    using (Bitmap bitmap = new Bitmap(60, 80))
+                    {
+                        using (Graphics g = Graphics.FromImage(bitmap))
+                        {
+                            g.Clear(Color.White);
+                            shape.Render(g);
+                        }
+                        int drawn = 0;
+                        for (int x = 0; x < 60; x++)
+                            for (int y = 0; y < 80; y++)
+                                if (bitmap.GetPixel(x, y).ToArgb() != Color.White.ToArgb()) drawn++;
+                        Assert.True(drawn > 20, shape.GetType().Name);
+                    }
+                }
+                Assert.True(square.HitTest(new Point(30, 40)));
+                Assert.Equal(new Rectangle(10, 20, 40, 50), new Rectangle(balloon.Settings.X, balloon.Settings.Y, balloon.Settings.Width, balloon.Settings.Height));
             }
         }
     }

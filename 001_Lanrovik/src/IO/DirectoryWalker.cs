@@ -120,7 +120,7 @@ namespace Lanrovik.IO
             {
                 // Errors such as access denied or a missing folder are only printed to the
                 // console. The caller gets no signal.
-                Console.WriteLine(e.Message);
+                System.Console.WriteLine(e.Message);
             }
         }
 
@@ -158,9 +158,11 @@ namespace Lanrovik.IO
         public void Search(string filename, bool recursive ) 
         {
             // Splits the path into folder and pattern. Example: "C:\logs\*.txt" gives
-            // DirectoryName "C:\logs" and FilePattern "*.txt". These values stay set for later
-            // calls to Search().
+            // DirectoryName "C:\logs" and FilePattern "*.txt"; a bare "*.txt" searches the current
+            // folder. These values stay set for later calls to Search().
             DirectoryName = Path.GetDirectoryName(filename);
+            if (DirectoryName == "")
+                DirectoryName = ".";
             FilePattern = Path.GetFileName(filename);
             Recursive = recursive;
             Search();

@@ -5,8 +5,8 @@ namespace Lanrovik.IO
 {
 
     /// <summary>
-    /// Renames every file the walk reports by replacing ReplaceText with ReplaceWith in its full
-    /// path.
+    /// Renames every file the walk reports by replacing ReplaceText with ReplaceWith in its file
+    /// name.
     /// </summary>
     public class FileRenamer : DirectoryWalker
     {
@@ -50,10 +50,12 @@ namespace Lanrovik.IO
 
         private void RenameFile(string name) 
         {
-            // The test runs on the whole path, so folder names in the path are rewritten too.
-            if(name.IndexOf(ReplaceText) >= 0) 
+            // Only the file name is rewritten; the folders in the path stay as they are. An
+            // empty ReplaceText renames nothing.
+            string fileName = Path.GetFileName(name);
+            if(ReplaceText.Length > 0 && fileName.IndexOf(ReplaceText) >= 0) 
             {
-                string newName = name.Replace(ReplaceText, ReplaceWith);
+                string newName = Path.Combine(Path.GetDirectoryName(name), fileName.Replace(ReplaceText, ReplaceWith));
                 // If the move throws, the exception is caught in Search and the rest of that
                 // folder's files are skipped.
                 File.Move(name, newName);

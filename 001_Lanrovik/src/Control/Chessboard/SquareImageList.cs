@@ -69,6 +69,7 @@ namespace Lanrovik.Control.Chessboard
 			brush.Dispose();
 
 			SquareImages.Images.Add( bitmap );
+			g.Dispose();
 
 			bitmap = new Bitmap(aSize.Width, aSize.Height, PixelFormat.Format24bppRgb);
 			g = Graphics.FromImage(bitmap);

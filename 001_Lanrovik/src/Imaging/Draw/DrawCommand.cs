@@ -170,12 +170,13 @@ namespace Lanrovik.Imaging.Draw
             {
                 Graphics g = coControl.CreateGraphics();
 
-                // Width and height come out negative when the drag went up or left. Example: start
-                // (50,50), end (20,80) gives X 50, Y 50, Width -30, Height 30.
-                coRectangle.X = coStartPoint.X;
-                coRectangle.Y = coStartPoint.Y;
-                coRectangle.Height = coEndPoint.Y - coStartPoint.Y;
-                coRectangle.Width = coEndPoint.X - coStartPoint.X;
+                // The dragged box, whichever way the drag went, goes through Square so that
+                // overrides such as the balloon's see it; the points keep the drag's direction.
+                // Example: start (50,50), end (20,80) gives X 20, Y 50, Width 30, Height 30.
+                Point start = coStartPoint, end = coEndPoint;
+                Square = new Rectangle(Math.Min(start.X, end.X), Math.Min(start.Y, end.Y), Math.Abs(end.X - start.X), Math.Abs(end.Y - start.Y));
+                StartPoint = start;
+                EndPoint = end;
 
                 // Removes the last inverted rubber-band line before the final shape is painted.
                 // Otherwise the inverted pixels stay on screen.
@@ -283,8 +284,8 @@ namespace Lanrovik.Imaging.Draw
         /// </summary>
         public virtual Rectangle Square
         {
-            // Filled from the drag in UpEvent, in client coordinates. Width and height may be
-            // negative.
+            // Filled from the drag in UpEvent, in client coordinates, with a width and height
+            // that are not negative.
             get
             {
                 return coRectangle;
@@ -814,9 +815,8 @@ namespace Lanrovik.Imaging.Draw
 
         public override void DrawFinished(Graphics g)
         {
-            // Only a drag toward the lower right takes this branch. Every other direction measures
-            // from EndPoint, and a drag that is mixed, such as right and up, gives one negative
-            // size.
+            // Only a drag toward the lower right takes this branch. Every other direction is
+            // drawn in the box between the two points.
             if(this.EndPoint.X > this.StartPoint.X)
             {
                 if(this.EndPoint.Y > this.StartPoint.Y)
@@ -825,7 +825,7 @@ namespace Lanrovik.Imaging.Draw
                     return;
                 }
             }
-            g.DrawEllipse(this.coPen, this.EndPoint.X, this.EndPoint.Y, this.StartPoint.X - this.EndPoint.X, this.StartPoint.Y - this.EndPoint.Y);
+            g.DrawEllipse(this.coPen, Math.Min(this.StartPoint.X, this.EndPoint.X), Math.Min(this.StartPoint.Y, this.EndPoint.Y), Math.Abs(this.StartPoint.X - this.EndPoint.X), Math.Abs(this.StartPoint.Y - this.EndPoint.Y));
         }
 
         public override bool HitTest(Point point)
@@ -900,7 +900,7 @@ namespace Lanrovik.Imaging.Draw
                     return;
                 }
             }
-            g.DrawRectangle(this.coPen, this.EndPoint.X, this.EndPoint.Y, this.StartPoint.X - this.EndPoint.X, this.StartPoint.Y - this.EndPoint.Y);
+            g.DrawRectangle(this.coPen, Math.Min(this.StartPoint.X, this.EndPoint.X), Math.Min(this.StartPoint.Y, this.EndPoint.Y), Math.Abs(this.StartPoint.X - this.EndPoint.X), Math.Abs(this.StartPoint.Y - this.EndPoint.Y));
         }
 
         public override bool HitTest(Point point)
@@ -930,10 +930,10 @@ namespace Lanrovik.Imaging.Draw
         public override void DrawFinished(Graphics g)
         {
             g.DrawLine(this.coPen, this.StartPoint, this.EndPoint);
-            // The second stroke runs from the top-right to the bottom-left of Square. Square is
-            // set in UpEvent, so together with the first stroke this crosses the dragged box.
-            Point startPoint = new Point(this.Square.X + this.Square.Width, this.Square.Y);
-            Point endPoint = new Point(this.Square.X, this.Square.Y + this.Square.Height);
+            // The second stroke joins the two other corners of the box between the points, so
+            // together with the first stroke it crosses the dragged box.
+            Point startPoint = new Point(this.EndPoint.X, this.StartPoint.Y);
+            Point endPoint = new Point(this.StartPoint.X, this.EndPoint.Y);
             g.DrawLine(this.coPen, startPoint, endPoint);
         }
 

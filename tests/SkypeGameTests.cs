@@ -123,6 +123,7 @@ namespace Tests
             app.Connect("bob", false);
             foreach (ApplicationStream s in app.Streams)
             {
+                s.Write("GAME_RESIGN:now");
                 s.Write("GAME_MOVE:h7h5");
                 s.Write("GAME_END:");
             }
@@ -140,6 +141,22 @@ namespace Tests
             bob.Game.StopGame();
             Assert.Contains("Ended:", alice.Log);
             Assert.Equal(States.SKYPE_CONNECTED, alice.Game.State);
+        }
+
+        [Fact]
+        public void AGameRunsWithoutHandlers()
+        {
+            Skype.SignIn("hank", "Hank Hill");
+            GameCommunication hank = new GameCommunication(App);
+            Player alice = new Player("alice", "Alice Smith");
+            Assert.True(alice.Game.InviteOpponent("hank"));
+            Assert.Equal(States.INVITATION_ACCEPTED, hank.State);
+            hank.AcceptGame();
+            Assert.Contains("Accepted:", alice.Log);
+            alice.Game.Move("e2e4");
+            Assert.Equal(States.GAME_MY_MOVE, hank.State);
+            alice.Game.StopGame();
+            Assert.Equal(States.SKYPE_CONNECTED, hank.State);
         }
 
         [Fact]

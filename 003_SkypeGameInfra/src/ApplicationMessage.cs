@@ -43,11 +43,11 @@ namespace SkypeGameInfra
             // The text is split at the first colon only, so data may itself contain colons.
             int p = str.IndexOf(":");
             // With no colon, or with an empty type before it, the message stays UNKNOWN with empty
-            // data.
+            // data; a type this version does not know also leaves it UNKNOWN.
             if (p > 0)
             {
                 string typestr = str.Substring(0, p);
-                type = (MessageType)Enum.Parse(typeof(MessageType), typestr);
+                Enum.TryParse(typestr, out type);
                 data = str.Substring(p + 1);
             }
         }

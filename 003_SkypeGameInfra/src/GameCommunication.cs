@@ -319,7 +319,8 @@ namespace SkypeGameInfra
                             ans.Type = ApplicationMessage.MessageType.INVITE_ACK;
                             stream.Write(ans.ToString());
                             writeStatus();
-                            InvitationReceived((object) this, new StringEventArgs(opponentHandle));
+                            if (InvitationReceived != null)
+                                InvitationReceived((object) this, new StringEventArgs(opponentHandle));
                             return;
                         }
                         else
@@ -344,7 +345,8 @@ namespace SkypeGameInfra
                         {
                             state = ConnectionStates.GAME_MY_MOVE;
                             writeStatus();
-                            OpponentAccepted((object) this, new StringEventArgs(msg.Data));
+                            if (OpponentAccepted != null)
+                                OpponentAccepted((object) this, new StringEventArgs(msg.Data));
                             return;
                         }
                         break;
@@ -357,7 +359,8 @@ namespace SkypeGameInfra
                             opponentHandle = "";
                             opponentName = "";
                             closeAllApplicationStreams();
-                            OpponentDeclined((object) this, new StringEventArgs(msg.Data));
+                            if (OpponentDeclined != null)
+                                OpponentDeclined((object) this, new StringEventArgs(msg.Data));
                             return;
                         }
                         break;
@@ -366,7 +369,8 @@ namespace SkypeGameInfra
                         {
                             state = ConnectionStates.GAME_MY_MOVE;
                             writeStatus();
-                            OpponentMove((object) this, new StringEventArgs(msg.Data));
+                            if (OpponentMove != null)
+                                OpponentMove((object) this, new StringEventArgs(msg.Data));
                             return;
                         }
                         break;
@@ -381,7 +385,8 @@ namespace SkypeGameInfra
                             opponentHandle = "";
                             opponentName = "";
                             closeAllApplicationStreams();
-                            GameEnded((object) this, new StringEventArgs(msg.Data));
+                            if (GameEnded != null)
+                                GameEnded((object) this, new StringEventArgs(msg.Data));
                             return;
                         }
                         break;
@@ -390,8 +395,8 @@ namespace SkypeGameInfra
         }
 
         /// <summary>
-        /// Raises StatusChanged first, then mirrors the same text into the attached control, if
-        /// there is one.
+        /// Raises StatusChanged first, if anyone listens, then mirrors the same text into the
+        /// attached control, if there is one.
         /// </summary>
         private void writeStatus()
         {
@@ -426,7 +431,8 @@ namespace SkypeGameInfra
                     status = "Unknown state";
                     break;
             }
-            StatusChanged((object) this, new StringEventArgs(status));
+            if (StatusChanged != null)
+                StatusChanged((object) this, new StringEventArgs(status));
 
             if (statusOutput != null)
                 statusOutput.Text = status;

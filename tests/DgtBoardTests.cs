@@ -107,7 +107,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DisposeUnregistersTheScanCallback()
+        public void DisposeUnregistersEveryCallback()
         {
             DgtElectronicBoard board = new DgtElectronicBoard();
             Recorder recorder = new Recorder();
@@ -116,7 +116,8 @@ namespace Tests
             {
                 board.Dispose();
                 Assert.Equal(-1, _DGTDLL_StandIn_Input("Scan", "x"));
-                Assert.Equal(1, _DGTDLL_StandIn_Input("NewGame", "1"));
+                Assert.Equal(-1, _DGTDLL_StandIn_Input("NewGame", "1"));
+                Assert.Equal(-1, _DGTDLL_StandIn_Input("StopSetupBTM", "x"));
             }
             finally
             {

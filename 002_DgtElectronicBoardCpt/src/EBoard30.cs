@@ -112,6 +112,9 @@ namespace DgtElectronicBoardCpt
 		private StopSetupWTMHandler stopSetupWTMHandler;
 		private StopSetupBTMHandler stopSetupBTMHandler;
 		private StartSetupHandler startSetupHandler;
+		// The delegates last handed to the driver; they stay referenced while the driver may call
+		// them, even after an event's field has been replaced.
+		private Delegate[] registeredHandlers;
 
 		#region Handlers events
 		public event ScanHandler OnScan
@@ -191,7 +194,7 @@ namespace DgtElectronicBoardCpt
 
 		/// <summary>
 		/// Adding a handler here only changes the field; the driver sees the new list only when
-		/// AddEvents passes the field to it again.
+		/// AddEvents passes the field to it again, and keeps calling the list it was given.
 		/// </summary>
 		public event StartSetupHandler OnStartSetupHandler
 		{
@@ -226,10 +229,12 @@ namespace DgtElectronicBoardCpt
       stopSetupWTMHandler += new StopSetupWTMHandler(ievents.StopSetupWTM);
       stopSetupBTMHandler += new StopSetupBTMHandler(ievents.StopSetupBTM);      
       
-      // The combined delegate fields, not fresh delegate objects, are handed to the driver, so the
-      // fields hold the only managed references; they must stay alive as long as the driver may
-      // call back, or the garbage collector can free a delegate whose native thunk is still in
-      // use.
+      // The combined delegate fields are handed to the driver. They must stay alive as long as
+      // the driver may call back, or the garbage collector can free a delegate whose native thunk
+      // is still in use, so registeredHandlers keeps them even when a field is replaced.
+      registeredHandlers = new Delegate[] { scanHandler, newGameHandler, statusHandler, whiteMoveInputHandler,
+        blackMoveInputHandler, whiteMoveNowHandler, blackMoveNowHandler, startSetupHandler, stopSetupWTMHandler,
+        stopSetupBTMHandler };
       _DGTDLL_RegisterScanFunc(scanHandler);
       _DGTDLL_RegisterNewGameFunc(newGameHandler);
       _DGTDLL_RegisterStatusFunc(statusHandler);
@@ -276,6 +281,7 @@ namespace DgtElectronicBoardCpt
         _DGTDLL_RegisterStartSetupFunc(null);
         _DGTDLL_RegisterStopSetupWTMFunc(null);
         _DGTDLL_RegisterStopSetupBTMFunc(null);
+        registeredHandlers = null;
       }
       catch
       {
@@ -322,12 +328,21 @@ namespace DgtElectronicBoardCpt
 		#region IDisposable Members
 
     /// <summary>
-    /// Only the scan callback is unregistered here; the other callbacks stay registered with the
-    /// driver after Dispose.
+    /// Every callback is unregistered in the driver, so a disposed board is never called back.
     /// </summary>
     public void Dispose()
     {
       _DGTDLL_RegisterScanFunc(null);
+      _DGTDLL_RegisterNewGameFunc(null);
+      _DGTDLL_RegisterStatusFunc(null);
+      _DGTDLL_RegisterWhiteMoveInputFunc(null);
+      _DGTDLL_RegisterBlackMoveInputFunc(null);
+      _DGTDLL_RegisterWhiteMoveNowFunc(null);
+      _DGTDLL_RegisterBlackMoveNowFunc(null);
+      _DGTDLL_RegisterStartSetupFunc(null);
+      _DGTDLL_RegisterStopSetupWTMFunc(null);
+      _DGTDLL_RegisterStopSetupBTMFunc(null);
+      registeredHandlers = null;
     }
 
 		#endregion

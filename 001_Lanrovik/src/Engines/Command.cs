@@ -18,7 +18,7 @@ namespace Lanrovik.Engines
 			: base( expression, options )
 		{
 			coIsCommand = isCommand;
-			h = cmd;
+			coConsumer = cmd;
 		}
 
 		/// <summary>
@@ -43,7 +43,7 @@ namespace Lanrovik.Engines
 					command = group.ToString();
 				}
 
-				if (h != null)
+				if (coConsumer != null)
 				{
 					/// NOTE: Setting the command arguments this way, rather than
 					/// allocating a new object, we gain scalability >> if this
@@ -53,7 +53,7 @@ namespace Lanrovik.Engines
 					coArgs.Information = command;
 					// The same args instance is reused on every call, so a handler must read
 					// Information before the next Process call overwrites it.
-					h( sender, coArgs );
+					coConsumer( sender, coArgs );
 				}
 			}
 
@@ -71,12 +71,12 @@ namespace Lanrovik.Engines
 		public delegate void ConsumerEventHandler( object sender, System.EventArgs e );
 		private event ConsumerEventHandler Consumer
 		{
-			// Synchronized locks the instance while the handler list changes; Process reads h
+			// Synchronized locks the instance while the handler list changes; Process reads coConsumer
 			// without that lock.
 			[MethodImpl( MethodImplOptions.Synchronized )]
-			add { h += value; }
+			add { coConsumer += value; }
 			[MethodImpl( MethodImplOptions.Synchronized )]
-			remove { h -= value; }
+			remove { coConsumer -= value; }
 		}
 
 		#endregion
@@ -85,7 +85,7 @@ namespace Lanrovik.Engines
 
 		private bool coIsCommand;
 		private ChessEventArgs coArgs = new ChessEventArgs( "" );
-		private ConsumerEventHandler h;
+		private ConsumerEventHandler coConsumer;
 
 		#endregion
 	}

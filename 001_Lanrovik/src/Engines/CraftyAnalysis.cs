@@ -107,8 +107,8 @@ namespace Lanrovik.Engines
 				/// something of clear the UI....
 				if (Filter != null)
 				{
-					int result1 = Filter.Filter( SideToMove, coTable, ndxScore, ndxLine, ref ndxHash );
-					switch (result1)
+					int filterResult = Filter.Filter( SideToMove, coTable, ndxScore, ndxLine, ref ndxHash );
+					switch (filterResult)
 					{
 						case CraftyAnalysis.AddExisting:
 							// The hash may be the one returned by the filter, which points at the
@@ -119,14 +119,14 @@ namespace Lanrovik.Engines
 								lock     ( coTable ) 
 								{
 									DataRow dr = rows[0];
-									dr[0] = ndxPly;
-									dr[1] = ndxScore;
-									dr[2] = ndxTime;
-									dr[3] = ndxNodes;
+									dr[Ply] = ndxPly;
+									dr[Score] = ndxScore;
+									dr[Time] = ndxTime;
+									dr[Nodes] = ndxNodes;
 									// The line is overwritten but the hash column is left as is,
 									// so the row keeps its original key after a continuation
 									// update.
-									dr[4] = ndxLine;
+									dr[Line] = ndxLine;
 								}
 							}
 							break;
@@ -135,12 +135,12 @@ namespace Lanrovik.Engines
 							lock   ( coTable )
 							{
 								DataRow drn = coTable.NewRow();
-								drn[0] = ndxPly;
-								drn[1] = ndxScore;
-								drn[2] = ndxTime;
-								drn[3] = ndxNodes;
-								drn[4] = ndxLine;
-								drn[5] = Filter.GetHashCode( ndxLine );
+								drn[Ply] = ndxPly;
+								drn[Score] = ndxScore;
+								drn[Time] = ndxTime;
+								drn[Nodes] = ndxNodes;
+								drn[Line] = ndxLine;
+								drn[Hash] = Filter.GetHashCode( ndxLine );
 								coTable.Rows.Add( drn );
 							}
 							break;
@@ -187,7 +187,7 @@ namespace Lanrovik.Engines
 					if (coMaximum > 0 && rowNdx >= coMaximum) break;
 					DataRowView r = coView[rowNdx];
 					// Each row prints the score with two decimals, a tab, then the move line.
-					coControl.AppendText( String.Format( "{0:F}\t{1}\r\n", r[1], r[4] ) );
+					coControl.AppendText( String.Format( "{0:F}\t{1}\r\n", r[Score], r[Line] ) );
 				}
 			}
 		}

@@ -12,23 +12,23 @@ namespace Lanrovik.Engines
 		public int Filter( bool sideToMove, DataTable table, double score, string line, ref int hash ) 
 		{
 			DataRow found = null;
-			int result = 1;
+			int result = CraftyAnalysis.AddNew;
 			DataRow[] rows = table.Select( String.Format( "hash = {0}", line.GetHashCode() ));
 			if (rows != null && rows.Length > 0)
 			{
 				found = rows[0];
-				double foundScore = Convert.ToDouble( found[1] );
+				double foundScore = Convert.ToDouble( found[CraftyAnalysis.Score] );
 				if (sideToMove)
 				{
 					// An identical line is replaced only if the new score is better for the side
 					// to move: higher when sideToMove is true, lower otherwise.
-					if (score > foundScore) { result = -1; hash = (int) found[5]; }
-					else { result = 0; }
+					if (score > foundScore) { result = CraftyAnalysis.AddExisting; hash = (int) found[CraftyAnalysis.Hash]; }
+					else { result = CraftyAnalysis.AddNone; }
 				}
 				else
 				{
-					if (score < foundScore) { result = -1; hash = (int) found[5]; }
-					else { result = 0; }
+					if (score < foundScore) { result = CraftyAnalysis.AddExisting; hash = (int) found[CraftyAnalysis.Hash]; }
+					else { result = CraftyAnalysis.AddNone; }
 				}
 			}
 			else
@@ -41,16 +41,16 @@ namespace Lanrovik.Engines
 
 				foreach (DataRow row in table.Rows)
 				{
-					string currentLine = row[4] as string;
+					string currentLine = row[CraftyAnalysis.Line] as string;
 					// A line that extends a stored line, such as "e4 e5 Nf3" after "e4 e5",
 					// updates that row; the first such row in table order wins.
 					if (line.StartsWith( currentLine )) 
 					{ 
-						result = -1; 
-						hash = (int) row[5]; 
+						result = CraftyAnalysis.AddExisting; 
+						hash = (int) row[CraftyAnalysis.Hash]; 
 						break; 
 					}
-					else { result = 1; }
+					else { result = CraftyAnalysis.AddNew; }
 				}
 			}
 			return result;

@@ -103,14 +103,14 @@ namespace Lanrovik.Engines
             // after the last terminator is then not delivered.
             while (coProcess.StandardOutput.Read(buffer, 0, 1) == 1)
             {
-                if (buffer[0] == (char)10)
+                if (buffer[0] == '\n')
                 {
                     coBuilder.Append(buffer[0]);
                     values[0] = coBuilder.ToString();
                     coBuilder.Length = 0;
                     return (true);
                 }
-                else if (buffer[0] == (char)':')
+                else if (buffer[0] == ':')
                 {
                     coBuilder.Append(buffer[0]);
                     values[0] = coBuilder.ToString();

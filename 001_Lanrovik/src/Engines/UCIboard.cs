@@ -319,7 +319,6 @@ namespace Lanrovik.Engines {
         if (EngineInfo != null) {
           ChessEventArgs e = new ChessEventArgs(data);
           EngineInfo(this, e);
-          e = null;
         }
       }
       
@@ -378,8 +377,7 @@ namespace Lanrovik.Engines {
             coEngine.Kill();
           }
         }
-      } catch (Exception e) {
-        e.ToString();
+      } catch (Exception) {
         // Ok, swallow the exception because the process may have died.
       } finally {
         // The fields are cleared even when writing to the engine fails. IsRunning then returns

@@ -142,8 +142,8 @@ private void ConfigureCommand(string section, bool isCommand, Command.ConsumerEv
     // both values joined by a comma as one pattern. The section must exist.
     for(int i = 0; i < children.Count;i++)
     {
-	string key = children.Get(i);
-	coManager.Add(new Command(key, RegexOptions.Compiled, isCommand, cmd));
+	string pattern = children.Get(i);
+	coManager.Add(new Command(pattern, RegexOptions.Compiled, isCommand, cmd));
     }
 }
 
@@ -227,7 +227,6 @@ public bool AddCommand(string commandName, string regularEx)
 		{
 		    ChessEventArgs ce = new ChessEventArgs(xboardCommand);
 		    EngineInfo(this, ce);
-		    ce = null;
 		}
 	    }
 	    return true;
@@ -308,9 +307,8 @@ public bool AddCommand(string commandName, string regularEx)
 		    }
 		}
 	    }
-	    catch(Exception e)
+	    catch(Exception)
 	    {
-		e.ToString();
 	    }
 	    finally
 	    {

@@ -99,19 +99,19 @@ namespace Lanrovik.General
         /// <param name="chessmove">This is a single move in chess descriptive notation. e.g. Nb3xc5.</param>
         public bool Parse(string chessmove)
         {
-            Match coMatch =  coMoves.Match(chessmove);
+            Match match = coMoves.Match(chessmove);
 
             // Text that holds no move leaves a blank move behind, not the previous one.
             ClearMove();
-            if (coMatch.Success)
+            if (match.Success)
             {                
 
-                if (coMatch.Groups[_CASTLE_K].Length > 0)
+                if (match.Groups[_CASTLE_K].Length > 0)
                 {
                     CastleKingside = true;
                 }
 
-                if (coMatch.Groups[_CASTLE_Q].Length > 0)
+                if (match.Groups[_CASTLE_Q].Length > 0)
                 {
                     CastleQueenside = true;
                 }
@@ -119,21 +119,21 @@ namespace Lanrovik.General
                 // When both square groups match, the first is a from-square qualifier and the
                 // second the target: in "Nb3c5" Qualify is "b3" and Move is "c5". With only one
                 // square, that square is the target.
-                if (coMatch.Groups[_MOVEB].Length > 0)
+                if (match.Groups[_MOVEB].Length > 0)
                 {
-                    Move = coMatch.Groups[_MOVEB].ToString();
-                    Qualify = coMatch.Groups[_MOVEA].ToString();
+                    Move = match.Groups[_MOVEB].ToString();
+                    Qualify = match.Groups[_MOVEA].ToString();
                 }
-                else if(coMatch.Groups[_MOVEA].Length > 0)
+                else if(match.Groups[_MOVEA].Length > 0)
                 {
-                    Move = coMatch.Groups[_MOVEA].ToString();
+                    Move = match.Groups[_MOVEA].ToString();
                 }
 
                 // No piece letter means a pawn move; castling also ends up with Piece 'P'.
-                if (coMatch.Groups[_PIECE].Length > 0)
+                if (match.Groups[_PIECE].Length > 0)
                 {
-                    Piece = coMatch.Groups[_PIECE].ToString()[0];
-                    if (coMatch.Groups[_PIECEX].Length > 0)
+                    Piece = match.Groups[_PIECE].ToString()[0];
+                    if (match.Groups[_PIECEX].Length > 0)
                     {
                         Capture = true;
                     }
@@ -145,30 +145,30 @@ namespace Lanrovik.General
 
                 // This group ends in 'x', which is cut off: "b3x" gives Qualify "b3" and Capture
                 // true. It overrides any qualifier set above.
-                if (coMatch.Groups[_QUALIFIEDX].Length > 0)
+                if (match.Groups[_QUALIFIEDX].Length > 0)
                 {
-                    Qualify = coMatch.Groups[_QUALIFIEDX].ToString();
+                    Qualify = match.Groups[_QUALIFIEDX].ToString();
                     Qualify = Qualify.Substring(0,Qualify.Length -1);
                     Capture = true;
                 }
 
-                if (coMatch.Groups[_PROMOTE].Length > 0)
+                if (match.Groups[_PROMOTE].Length > 0)
                 {
                     // Index 1 skips the '=' so only the piece letter is kept, e.g. 'Q' from "=Q".
-                    Promotion = coMatch.Groups[_PROMOTE].ToString()[1];
+                    Promotion = match.Groups[_PROMOTE].ToString()[1];
                 }
 
-                if (coMatch.Groups[_CHECK].Length > 0)
+                if (match.Groups[_CHECK].Length > 0)
                 {
-                    Check = (coMatch.Groups[_CHECK].ToString()[0] == '+');
-                    Mate = (coMatch.Groups[_CHECK].ToString()[0] == '#');
+                    Check = (match.Groups[_CHECK].ToString()[0] == '+');
+                    Mate = (match.Groups[_CHECK].ToString()[0] == '#');
                 }
 
                 // Annotation marks such as "!?" are kept verbatim; empty when none.
-                Nags = coMatch.Groups[_NAGS].ToString();
+                Nags = match.Groups[_NAGS].ToString();
             }
 
-            return coMatch.Success;
+            return match.Success;
         }
 
         /// <summary>

@@ -24,13 +24,13 @@ namespace Lanrovik.General
             GC.SuppressFinalize(this);
         }
 
-        protected void Dispose(bool isFinalizing)
+        protected void Dispose(bool disposing)
         {
             if (!coIsDisposed)
             {
                 // True arrives only from Dispose(); the finalizer passes false, so managed cleanup
                 // is skipped there.
-                if (isFinalizing)
+                if (disposing)
                 {
                     DisposeManaged();
                 }

@@ -157,10 +157,10 @@ namespace Lanrovik.Validation
 
             // These are rays from the king that stop at the first piece of either colour. Later
             // each one is intersected with the same line cast back from the slider.
-            ulong pj = DiagonalLR(Attacked.King, Attacked.Board, Attacker.Board);
-            ulong qk = DiagonalRL(Attacked.King, Attacked.Board, Attacker.Board);
-            ulong rl = FileMoves(Attacked.King, Attacked.Board, Attacker.Board);
-            ulong sm = RankMoves(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingDiagonalLR = DiagonalLR(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingDiagonalRL = DiagonalRL(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingFile = FileMoves(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingRank = RankMoves(Attacked.King, Attacked.Board, Attacker.Board);
             ulong ret = 0;
             Attacked.Pinned = 0;
             Attacked.Pinning = 0;
@@ -178,22 +178,22 @@ namespace Lanrovik.Validation
                         // from both ends. Keeping just defender squares makes this the pinned
                         // piece. If an attacker piece sits between, both rays stop on it and the
                         // result is 0.
-                        ret = ret & rl & Attacked.Board;
+                        ret = ret & kingFile & Attacked.Board;
                     }
                     else if ((i & Attacking.Ranks) > 0)
                     {
                         ret = RankMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & sm & Attacked.Board;
+                        ret = ret & kingRank & Attacked.Board;
                     }
                     else if ((i & Attacking.DiagonalLR) > 0)
                     {
                         ret = DiagonalLR(i, Attacker.Board, Attacked.Board);
-                        ret = ret & pj & Attacked.Board;
+                        ret = ret & kingDiagonalLR & Attacked.Board;
                     }
                     else if ((i & Attacking.DiagonalRL) > 0)
                     {
                         ret = DiagonalRL(i, Attacker.Board, Attacked.Board);
-                        ret = ret & qk & Attacked.Board;
+                        ret = ret & kingDiagonalRL & Attacked.Board;
                     }
                     if (ret != 0)
                     {
@@ -206,12 +206,12 @@ namespace Lanrovik.Validation
                     if ((i & Attacking.Files) > 0)
                     {
                         ret = FileMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & rl & Attacked.Board;
+                        ret = ret & kingFile & Attacked.Board;
                     }
                     else if ((i & Attacking.Ranks) > 0)
                     {
                         ret = RankMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & sm & Attacked.Board;
+                        ret = ret & kingRank & Attacked.Board;
                     }
                     if (ret != 0)
                     {
@@ -224,12 +224,12 @@ namespace Lanrovik.Validation
                     if ((i & Attacking.DiagonalLR) > 0)
                     {
                         ret = DiagonalLR(i, Attacker.Board, Attacked.Board);
-                        ret = ret & pj & Attacked.Board;
+                        ret = ret & kingDiagonalLR & Attacked.Board;
                     }
                     else if ((i & Attacking.DiagonalRL) > 0)
                     {
                         ret = DiagonalRL(i, Attacker.Board, Attacked.Board);
-                        ret = ret & qk & Attacked.Board;
+                        ret = ret & kingDiagonalRL & Attacked.Board;
                     }
                     if (ret != 0)
                     {
@@ -251,10 +251,10 @@ namespace Lanrovik.Validation
             Attacking.Files = FileMoves(Attacked.King, 0, 0);
             Attacking.Ranks = RankMoves(Attacked.King, 0, 0);
 
-            ulong pj = DiagonalLR(Attacked.King, Attacked.Board, Attacker.Board);
-            ulong qk = DiagonalRL(Attacked.King, Attacked.Board, Attacker.Board);
-            ulong rl = FileMoves(Attacked.King, Attacked.Board, Attacker.Board);
-            ulong sm = RankMoves(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingDiagonalLR = DiagonalLR(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingDiagonalRL = DiagonalRL(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingFile = FileMoves(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingRank = RankMoves(Attacked.King, Attacked.Board, Attacker.Board);
             ulong ret = 0;
             ulong pinning = 0;
             for (ulong i = 0x8000000000000000; i != 0; i >>= 1)
@@ -265,22 +265,22 @@ namespace Lanrovik.Validation
                     if ((i & Attacking.Files) > 0)
                     {
                         ret = FileMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & rl & Attacked.Board;
+                        ret = ret & kingFile & Attacked.Board;
                     }
                     else if ((i & Attacking.Ranks) > 0)
                     {
                         ret = RankMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & sm & Attacked.Board;
+                        ret = ret & kingRank & Attacked.Board;
                     }
                     else if ((i & Attacking.DiagonalLR) > 0)
                     {
                         ret = DiagonalLR(i, Attacker.Board, Attacked.Board);
-                        ret = ret & pj & Attacked.Board;
+                        ret = ret & kingDiagonalLR & Attacked.Board;
                     }
                     else if ((i & Attacking.DiagonalRL) > 0)
                     {
                         ret = DiagonalRL(i, Attacker.Board, Attacked.Board);
-                        ret = ret & qk & Attacked.Board;
+                        ret = ret & kingDiagonalRL & Attacked.Board;
                     }
                     if ((ret & pinned) != 0)
                     {
@@ -293,12 +293,12 @@ namespace Lanrovik.Validation
                     if ((i & Attacking.Files) > 0)
                     {
                         ret = FileMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & rl & Attacked.Board;
+                        ret = ret & kingFile & Attacked.Board;
                     }
                     else if ((i & Attacking.Ranks) > 0)
                     {
                         ret = RankMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & sm & Attacked.Board;
+                        ret = ret & kingRank & Attacked.Board;
                     }
                     if ((ret & pinned) != 0)
                     {
@@ -311,12 +311,12 @@ namespace Lanrovik.Validation
                     if ((i & Attacking.DiagonalLR) > 0)
                     {
                         ret = DiagonalLR(i, Attacker.Board, Attacked.Board);
-                        ret = ret & pj & Attacked.Board;
+                        ret = ret & kingDiagonalLR & Attacked.Board;
                     }
                     else if ((i & Attacking.DiagonalRL) > 0)
                     {
                         ret = DiagonalRL(i, Attacker.Board, Attacked.Board);
-                        ret = ret & qk & Attacked.Board;
+                        ret = ret & kingDiagonalRL & Attacked.Board;
                     }
                     if ((ret & pinned) != 0)
                     {
@@ -340,10 +340,10 @@ namespace Lanrovik.Validation
             Attacking.Files = FileMoves(Attacked.King, 0, 0);
             Attacking.Ranks = RankMoves(Attacked.King, 0, 0);
 
-            ulong pj = DiagonalLR(Attacked.King, Attacked.Board, Attacker.Board);
-            ulong qk = DiagonalRL(Attacked.King, Attacked.Board, Attacker.Board);
-            ulong rl = FileMoves(Attacked.King, Attacked.Board, Attacker.Board);
-            ulong sm = RankMoves(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingDiagonalLR = DiagonalLR(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingDiagonalRL = DiagonalRL(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingFile = FileMoves(Attacked.King, Attacked.Board, Attacker.Board);
+            ulong kingRank = RankMoves(Attacked.King, Attacked.Board, Attacker.Board);
             ulong ret = 0;
             Attacked.Pinned = 0;
             Attacked.Pinning = 0;
@@ -355,22 +355,22 @@ namespace Lanrovik.Validation
                     if ((i & Attacking.Files) > 0)
                     {
                         ret = FileMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & rl & Attacked.Board;
+                        ret = ret & kingFile & Attacked.Board;
                     }
                     else if ((i & Attacking.Ranks) > 0)
                     {
                         ret = RankMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & sm & Attacked.Board;
+                        ret = ret & kingRank & Attacked.Board;
                     }
                     else if ((i & Attacking.DiagonalLR) > 0)
                     {
                         ret = DiagonalLR(i, Attacker.Board, Attacked.Board);
-                        ret = ret & pj & Attacked.Board;
+                        ret = ret & kingDiagonalLR & Attacked.Board;
                     }
                     else if ((i & Attacking.DiagonalRL) > 0)
                     {
                         ret = DiagonalRL(i, Attacker.Board, Attacked.Board);
-                        ret = ret & qk & Attacked.Board;
+                        ret = ret & kingDiagonalRL & Attacked.Board;
                     }
                     // With ret empty there is no pin at all. Otherwise the pin counts unless the
                     // pinner itself is the square being captured.
@@ -385,12 +385,12 @@ namespace Lanrovik.Validation
                     if ((i & Attacking.Files) > 0)
                     {
                         ret = FileMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & rl & Attacked.Board;
+                        ret = ret & kingFile & Attacked.Board;
                     }
                     else if ((i & Attacking.Ranks) > 0)
                     {
                         ret = RankMoves(i, Attacker.Board, Attacked.Board);
-                        ret = ret & sm & Attacked.Board;
+                        ret = ret & kingRank & Attacked.Board;
                     }
                     if ((ret != 0) && ((ret & canCapture) <= 0 || i != moveTo))
                     {
@@ -403,12 +403,12 @@ namespace Lanrovik.Validation
                     if ((i & Attacking.DiagonalLR) > 0)
                     {
                         ret = DiagonalLR(i, Attacker.Board, Attacked.Board);
-                        ret = ret & pj & Attacked.Board;
+                        ret = ret & kingDiagonalLR & Attacked.Board;
                     }
                     else if ((i & Attacking.DiagonalRL) > 0)
                     {
                         ret = DiagonalRL(i, Attacker.Board, Attacked.Board);
-                        ret = ret & qk & Attacked.Board;
+                        ret = ret & kingDiagonalRL & Attacked.Board;
                     }
                     if (ret != 0)
                     {
@@ -480,24 +480,24 @@ namespace Lanrovik.Validation
         /// </summary>
         static public ulong PawnEnpassant(ulong pawn, ChessPosition Attacker, ChessPosition Attacked)
         {
-            ulong pj = 0;
+            ulong ret = 0;
             if (Attacked.Enpassant > 0)
             {
-                int pm = BitRow(pawn);
-                int pl = BitRow(Attacked.Enpassant);
-                if (pm == pl)
+                int pawnRow = BitRow(pawn);
+                int enpassantRow = BitRow(Attacked.Enpassant);
+                if (pawnRow == enpassantRow)
                 {
-                    int pi = BitColm(pawn);
-                    int pk = BitColm(Attacked.Enpassant);
-                    if ((pi + 1) == pk || (pi - 1) == pk)
+                    int pawnColm = BitColm(pawn);
+                    int enpassantColm = BitColm(Attacked.Enpassant);
+                    if ((pawnColm + 1) == enpassantColm || (pawnColm - 1) == enpassantColm)
                     {
-                        if (Attacker.Color) pj = Attacked.Enpassant << 8;
-                        else pj = Attacked.Enpassant >> 8;
+                        if (Attacker.Color) ret = Attacked.Enpassant << 8;
+                        else ret = Attacked.Enpassant >> 8;
                     }
                 }
             }
-            Attacker.CaptureEnpassant = pj;
-            return pj;
+            Attacker.CaptureEnpassant = ret;
+            return ret;
         }
         /// <summary>
         /// dir true moves up (white). A forward square is added only when both occupancies leave it
@@ -701,42 +701,42 @@ namespace Lanrovik.Validation
         /// </summary>
         static public ulong BishopMoves(ulong bit, ulong attacker, ulong defender)
         {
-            ulong pj = 0;
+            ulong ret = 0;
             ulong org = bit;
             int startrow = BitRow(bit);//1-8 wide from 1st row
             int startcolm = BitColm(bit);//1-8 length from a file
-            if (startrow == 0 || startcolm == 0) return pj;
+            if (startrow == 0 || startcolm == 0) return ret;
             else
             {
                 for (int i = startrow, x = startcolm; i != 8 && x != 1; i++, x--)
                 {
                     // << 9 is up one row and one column toward column 1, so the guard is x != 1.
                     bit <<= 9;
-                    pj |= bit;
+                    ret |= bit;
                     if (((bit & attacker) != 0) || ((bit & defender) != 0)) break;
                 }
                 bit = org;
                 for (int i = startrow, x = startcolm; i != 8 && x != 8; i++, x++)
                 {
                     bit <<= 7;
-                    pj |= bit;
+                    ret |= bit;
                     if (((bit & attacker) != 0) || ((bit & defender) != 0)) break;
                 }
                 bit = org;
                 for (int i = startrow, x = startcolm; i != 1 && x != 8; i--, x++)
                 {
                     bit >>= 9;
-                    pj |= bit;
+                    ret |= bit;
                     if (((bit & attacker) != 0) || ((bit & defender) != 0)) break;
                 }
                 bit = org;
                 for (int i = startrow, x = startcolm; i != 1 && x != 1; i--, x--)
                 {
                     bit >>= 7;
-                    pj |= bit;
+                    ret |= bit;
                     if (((bit & attacker) != 0) || ((bit & defender) != 0)) break;
                 }
-                return pj;
+                return ret;
             }
         }
         /// <summary>
@@ -745,25 +745,25 @@ namespace Lanrovik.Validation
         /// </summary>
         static public ulong DiagonalLR(ulong bit, ulong attacker, ulong defender)
         {
-            ulong pj = 0;
+            ulong ret = 0;
             ulong org = bit;
             int startrow = BitRow(bit);//1-8 wide from 1st row
             int startcolm = BitColm(bit);//1-8 length from a file
-            if (startrow == 0 || startcolm == 0) return pj;
+            if (startrow == 0 || startcolm == 0) return ret;
             for (int i = startrow, x = startcolm; i != 8 && x != 1; i++, x--)
             {
                 bit <<= 9;
-                pj |= bit;
+                ret |= bit;
                 if (((bit & attacker) != 0) || ((bit & defender) != 0)) break;
             }
             bit = org;
             for (int i = startrow, x = startcolm; i != 1 && x != 8; i--, x++)
             {
                 bit >>= 9;
-                pj |= bit;
+                ret |= bit;
                 if (((bit & attacker) != 0) || ((bit & defender) != 0)) break;
             }
-            return pj;
+            return ret;
         }
         /// <summary>
         /// Only the two rays along the &lt;&lt; 7 / &gt;&gt; 7 diagonal, which is the other half of
@@ -771,26 +771,26 @@ namespace Lanrovik.Validation
         /// </summary>
         static public ulong DiagonalRL(ulong bit, ulong attacker, ulong defender)
         {
-            ulong pj = 0;
+            ulong ret = 0;
             ulong org = bit;
             int startrow = BitRow(bit);//1-8 wide from 1st row
             int startcolm = BitColm(bit);//1-8 length from a file
-            if (startrow == 0 || startcolm == 0) return pj;
+            if (startrow == 0 || startcolm == 0) return ret;
             bit = org;
             for (int i = startrow, x = startcolm; i != 8 && x != 8; i++, x++)
             {
                 bit <<= 7;
-                pj |= bit;
+                ret |= bit;
                 if (((bit & attacker) != 0) || ((bit & defender) != 0)) break;
             }
             bit = org;
             for (int i = startrow, x = startcolm; i != 1 && x != 1; i--, x--)
             {
                 bit >>= 7;
-                pj |= bit;
+                ret |= bit;
                 if (((bit & attacker) != 0) || ((bit & defender) != 0)) break;
             }
-            return pj;
+            return ret;
         }
         /// <summary>
         /// Walks toward column 8 with &gt;&gt; 1 and then toward column 1 with &lt;&lt; 1. The
@@ -878,8 +878,8 @@ namespace Lanrovik.Validation
             // Squares behind the king on the check line then count as attacked, so the king cannot
             // escape by stepping back along that line. The king bit is put back right after.
             Attacked.Board &= ~Attacked.King;//temporarily allow the king to just get out of the way
-            ulong enenemyPawnMoves;
-            ulong enemyAttacks = Attacks(Attacker, Attacked, Suppress.GETALL, out enenemyPawnMoves);
+            ulong pawnMoves;
+            ulong enemyAttacks = Attacks(Attacker, Attacked, Suppress.GETALL, out pawnMoves);
             Attacked.Board |= Attacked.King;
             // Castling is off, and squares holding the king's own pieces are removed.
             ulong kingMoves = ~Attacked.Board & KingMoves(Attacked.Color, false, false, Attacked.King, Attacked.Board, Attacker.Board);
@@ -899,7 +899,7 @@ namespace Lanrovik.Validation
                 // These are squares the defenders can capture on. Pawns count only onto occupied
                 // squares, and the king is left out because it was handled above. If the checker's
                 // square is in this set, attackDirection stays 0 and no mate is declared.
-                ulong attacked = Attacks(Attacked, Attacker, Suppress.KINGS | Suppress.PAWNILLEGALATTACKS, out enenemyPawnMoves);
+                ulong attacked = Attacks(Attacked, Attacker, Suppress.KINGS | Suppress.PAWNILLEGALATTACKS, out pawnMoves);
                 ulong attackDirection = 0;
                 /*
                  * If checked, can the checking piece be taken?
@@ -960,8 +960,8 @@ namespace Lanrovik.Validation
                         // For blocking, pawns count by their forward pushes rather than their
                         // captures. The king square is removed, so the block must land on the line
                         // between the checker and the king.
-                        attacked = Attacks(Attacked, Attacker, Suppress.KINGS | Suppress.PAWNATTACKS, out enenemyPawnMoves);
-                        attacked = enenemyPawnMoves | attacked & ~Attacked.King;
+                        attacked = Attacks(Attacked, Attacker, Suppress.KINGS | Suppress.PAWNATTACKS, out pawnMoves);
+                        attacked = pawnMoves | attacked & ~Attacked.King;
                         // True when no defender reaches any square of the check line.
                         if ((attackDirection & ~attacked) == attackDirection)
                         {
@@ -984,12 +984,12 @@ namespace Lanrovik.Validation
                             ulong pinnedPawnMoves;
                             Attacked.Pinned = ~bit;
                             attacked |= line & Attacks(Attacked, Attacker, Suppress.KINGS | Suppress.PAWNILLEGALATTACKS, out pinnedPawnMoves);
-                            enenemyPawnMoves |= line & pinnedPawnMoves;
+                            pawnMoves |= line & pinnedPawnMoves;
                         }
                     }
                     Attacked.Pinned = pinned;
                     // Squares that hold the defender's own pieces are no moves.
-                    if ((attacked & ~Attacked.Board) == 0 && enenemyPawnMoves == 0)
+                    if ((attacked & ~Attacked.Board) == 0 && pawnMoves == 0)
                         Attacked.IsKingStaleMated = true;
                 }
             }
@@ -1004,7 +1004,7 @@ namespace Lanrovik.Validation
         /// </summary>
         static public bool IsKingInCheck(ChessPosition Attacked, ChessPosition Attacker, AttackingPieces Attacking)
         {
-            ulong Attacks = 0;
+            ulong attacks = 0;
             Attacking.Clear();
             Attacking.DiagonalLR = Attacked.King | DiagonalLR(Attacked.King, 0, 0);
             Attacking.DiagonalRL = Attacked.King | DiagonalRL(Attacked.King, 0, 0);
@@ -1013,32 +1013,32 @@ namespace Lanrovik.Validation
 
             ulong temp = BishopMoves(Attacked.King, Attacked.Board, Attacker.Board);
             Attacking.Bishop = temp & ~Attacked.Board & Attacker.Bishops;
-            Attacks |= Attacking.Bishop;
+            attacks |= Attacking.Bishop;
             ulong bishopQueens = temp & ~Attacked.Board & Attacker.Queens;
-            Attacks |= bishopQueens;
+            attacks |= bishopQueens;
 
             temp = RookMoves(Attacked.King, Attacked.Board, Attacker.Board);
             Attacking.Rook = temp & ~Attacked.Board & Attacker.Rooks;
-            Attacks |= Attacking.Rook;
+            attacks |= Attacking.Rook;
             // This queen mask merges queens found on diagonals with queens found on files and
             // ranks.
             Attacking.Queen = bishopQueens | temp & ~Attacked.Board & Attacker.Queens;
-            Attacks |= Attacking.Queen;
+            attacks |= Attacking.Queen;
 
             temp = KnightMoves(Attacked.King, Attacked.Board, Attacker.Board);
             Attacking.Knight = temp & ~Attacked.Board & Attacker.Knights;
-            Attacks |= Attacking.Knight;
+            attacks |= Attacking.Knight;
 
             // The king's own colour is used so the diagonals point back toward the enemy pawns
             // that could strike it.
             temp = Attacker.Board & PawnAttacks(Attacked.King, Attacked.Color);
             Attacking.Pawn = temp & ~Attacked.Board & Attacker.Pawns;
-            Attacks |= Attacking.Pawn;
+            attacks |= Attacking.Pawn;
             temp = KingMoves(Attacked.Color, Attacked.canCastleKingside, Attacked.canCastleQueenside, Attacked.King, Attacked.Board, Attacker.Board);
             // An adjacent enemy king counts toward the result but has no slot in Attacking.
-            Attacks |= (temp & ~Attacked.Board & Attacker.King);
+            attacks |= (temp & ~Attacked.Board & Attacker.King);
 
-            return Attacks > 0;
+            return attacks > 0;
         }
 
         /// <summary>
@@ -1118,32 +1118,32 @@ namespace Lanrovik.Validation
         /// </summary>
         public static ulong DirectAttack(ulong attacker, ulong attacked)
         {
-            int temp1 = BitRow(attacker);
-            int temp2 = BitColm(attacker);
-            int temp3 = BitRow(attacked);
-            int temp4 = BitColm(attacked);
+            int attackerRow = BitRow(attacker);
+            int attackerColm = BitColm(attacker);
+            int attackedRow = BitRow(attacked);
+            int attackedColm = BitColm(attacked);
             ulong ret = attacker | attacked;
-            if (temp1 == 0 || temp2 == 0 || temp3 == 0 || temp4 == 0) throw new NullReferenceException("getDirectAttack parameter invalid");
-            if (temp1 == temp3)
+            if (attackerRow == 0 || attackerColm == 0 || attackedRow == 0 || attackedColm == 0) throw new NullReferenceException("getDirectAttack parameter invalid");
+            if (attackerRow == attackedRow)
             {
-                if (temp2 > temp4) while (attacker != attacked) { attacker <<= 1; ret |= attacker; }
+                if (attackerColm > attackedColm) while (attacker != attacked) { attacker <<= 1; ret |= attacker; }
                 else while (attacker != attacked) { attacker >>= 1; ret |= attacker; }
             }
-            else if (temp2 == temp4)
+            else if (attackerColm == attackedColm)
             {
-                if (temp1 > temp3) while (attacker != attacked) { attacker >>= 8; ret |= attacker; }
+                if (attackerRow > attackedRow) while (attacker != attacked) { attacker >>= 8; ret |= attacker; }
                 else while (attacker != attacked) { attacker <<= 8; ret |= attacker; }
             }
-            else if (temp1 < temp3)
+            else if (attackerRow < attackedRow)
             {
                 // When attacked is on a higher row and a lower column, the path climbs toward
                 // column 1 (<< 9). Otherwise it climbs toward column 8 (<< 7).
-                if (temp2 > temp4) while (attacker != attacked) { attacker <<= 9; ret |= attacker; }
+                if (attackerColm > attackedColm) while (attacker != attacked) { attacker <<= 9; ret |= attacker; }
                 else while (attacker != attacked) { attacker <<= 7; ret |= attacker; }
             }
-            else if (temp1 > temp3)
+            else if (attackerRow > attackedRow)
             {
-                if (temp2 > temp4) while (attacker != attacked) { attacker >>= 7; ret |= attacker; }
+                if (attackerColm > attackedColm) while (attacker != attacked) { attacker >>= 7; ret |= attacker; }
                 else while (attacker != attacked) { attacker >>= 9; ret |= attacker; }
             }
             return ret;
@@ -1153,7 +1153,7 @@ namespace Lanrovik.Validation
         /// </summary>
         static public string ToString(ulong board)
         {
-            int jsdrow=0;
+            int count=0;
             StringBuilder ret = new StringBuilder(100);
             ulong i = 0x8000000000000000;
             while (i > 0)
@@ -1168,8 +1168,8 @@ namespace Lanrovik.Validation
                     ret.Append('0');
                 }
                 i >>= 1;
-                jsdrow++;
-                if ((jsdrow % 8) == 0)
+                count++;
+                if ((count % 8) == 0)
                 {
                     ret.Append("\r\n");
                 }

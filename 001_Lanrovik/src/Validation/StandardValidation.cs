@@ -671,24 +671,24 @@ namespace Lanrovik.Validation {
             StandardMoves.Pins(coToSquare.SquareMask(), otherPieces, Attacked, Attacker, coAttackingPieces);
             otherPieces &= ~Attacker.Pinned;
             if (otherPieces > 0) {
-                ulong t_moves = 0x8000000000000000;
+                ulong bit = 0x8000000000000000;
                 int row = 0;
                 int column = 0;
                 int rowFilePosition = StandardMoves.BitRow(coFromSquare.SquareMask());
                 int columnFilePosition = StandardMoves.BitColm(coFromSquare.SquareMask());
                 int count = 0;
-                while (t_moves > 0) {
-                    if ((t_moves & otherPieces) > 0) {
-                        if (rowFilePosition == StandardMoves.BitRow(t_moves)) {
+                while (bit > 0) {
+                    if ((bit & otherPieces) > 0) {
+                        if (rowFilePosition == StandardMoves.BitRow(bit)) {
                             row = row + 1;
                         }
 
-                        if (columnFilePosition == StandardMoves.BitColm(t_moves)) {
+                        if (columnFilePosition == StandardMoves.BitColm(bit)) {
                             column = column + 1;
                         }
                         count++;
                     }
-                    t_moves >>= 1;
+                    bit >>= 1;
                 }
                 if (count > 0) {
                     if (row > 0 && column > 0) {
@@ -774,13 +774,13 @@ namespace Lanrovik.Validation {
                                     // Converts the en passant pawn mask into a 0-based square
                                     // index. Columns and rows from BitColm and BitRow are 1-based.
                                     // For example, column 5 and row 4 give 4 + 3*8 = 28.
-                                    int enpasant = StandardMoves.BitColm(AttackedBoard.Enpassant) - 1 +
+                                    int enpassantSquare = StandardMoves.BitColm(AttackedBoard.Enpassant) - 1 +
                                         (StandardMoves.BitRow(AttackedBoard.Enpassant) - 1) * 8;
                                     // The capture removes the pawn standing on the en passant
                                     // square of the attacked side.
-                                    AttackedBoard.RemovePiece(Chess.Pieces.WhitePawn, new BitboardSquare(enpasant));
+                                    AttackedBoard.RemovePiece(Chess.Pieces.WhitePawn, new BitboardSquare(enpassantSquare));
                                     if (coUpdateBoardEvent != null) {
-                                        coUpdateBoardEvent(Chess.Operation.Delete, BitboardSquare.SquareToAlpha(enpasant), null, Chess.Pieces.None);
+                                        coUpdateBoardEvent(Chess.Operation.Delete, BitboardSquare.SquareToAlpha(enpassantSquare), null, Chess.Pieces.None);
                                     }
                                     CurrentMove.Qualify = fromSquare[0].ToString();
                                     CurrentMove.Capture = true;
@@ -912,27 +912,27 @@ namespace Lanrovik.Validation {
                 {
                     coPromotionPiece = Chess.Pieces.None;
                 }
-                Chess.Pieces bpie = Chess.PieceFromFEN(SideToMove ? CurrentMove.Piece.ToString().ToUpper()[0] : CurrentMove.Piece.ToString().ToLower()[0]);
+                Chess.Pieces piece = Chess.PieceFromFEN(SideToMove ? CurrentMove.Piece.ToString().ToUpper()[0] : CurrentMove.Piece.ToString().ToLower()[0]);
                 ChessPosition AttackerBoard = (ChessPosition)coPieceTable[SideToMove ? WHITEPIECES : BLACKPIECES];
                 ChessPosition AttackedBoard = (ChessPosition)coPieceTable[SideToMove ? BLACKPIECES : WHITEPIECES];
                 //Check castling
                 if (CurrentMove.CastleKingside) {
                     toSquare = SideToMove ? "g1" : "g8";
                     fromSquare = SideToMove ? "e1" : "e8";
-                    bpie = SideToMove ? Chess.Pieces.WhiteKing : Chess.Pieces.BlackKing;
+                    piece = SideToMove ? Chess.Pieces.WhiteKing : Chess.Pieces.BlackKing;
                 }
                 else if (CurrentMove.CastleQueenside) {
                     toSquare = SideToMove ? "c1" : "c8";
                     fromSquare = SideToMove ? "e1" : "e8";
-                    bpie = SideToMove ? Chess.Pieces.WhiteKing : Chess.Pieces.BlackKing;
+                    piece = SideToMove ? Chess.Pieces.WhiteKing : Chess.Pieces.BlackKing;
                 }
                 else {
                     ulong moves = 0;
-                    ulong tsq = 0;
-                    ulong sq = 0;
+                    ulong toMask = 0;
+                    ulong fromMask = 0;
                     toSquare = CurrentMove.Move;
-                    tsq = BitboardSquare.Mask(CurrentMove.Move);
-                    if (bpie == Chess.Pieces.BlackPawn) {
+                    toMask = BitboardSquare.Mask(CurrentMove.Move);
+                    if (piece == Chess.Pieces.BlackPawn) {
                         if (CurrentMove.Capture) {
                             if (CurrentMove.Qualify.Length == 1) {
                                 // For a black pawn, a from-file letter higher than the target's
@@ -941,60 +941,60 @@ namespace Lanrovik.Validation {
                                 // qualifier, the 7-bit shift is tried first and the 9-bit shift
                                 // after it.
                                 if (CurrentMove.Qualify[0] > CurrentMove.Move[0])
-                                    sq = tsq << 7 & AttackerBoard.Pawns;
+                                    fromMask = toMask << 7 & AttackerBoard.Pawns;
                                 else
-                                    sq = tsq << 9 & AttackerBoard.Pawns;
+                                    fromMask = toMask << 9 & AttackerBoard.Pawns;
                             }
                             else {
-                                sq = tsq << 7 & AttackerBoard.Pawns;
-                                if (sq == 0)
-                                    sq = tsq << 9 & AttackerBoard.Pawns;
+                                fromMask = toMask << 7 & AttackerBoard.Pawns;
+                                if (fromMask == 0)
+                                    fromMask = toMask << 9 & AttackerBoard.Pawns;
                             }
                         }
                         else {
                             //Regual pawn move
-                            sq = tsq << 8 & AttackerBoard.Pawns;
+                            fromMask = toMask << 8 & AttackerBoard.Pawns;
                             // With no pawn one rank behind, a double step is tried. It counts only
                             // if the source square lies on the starting rank: 7 for black, 2 for
                             // white.
-                            if (sq == 0) {//pawn double move
-                                tsq = tsq << 16;
-                                if ((BitboardSquare.RowOrColm('7') & tsq) > 0)
-                                    sq = tsq & AttackerBoard.Pawns;
+                            if (fromMask == 0) {//pawn double move
+                                toMask = toMask << 16;
+                                if ((BitboardSquare.RowOrColm('7') & toMask) > 0)
+                                    fromMask = toMask & AttackerBoard.Pawns;
                             }
                         }
-                        if (sq > 0) {
-                            fromSquare = BitboardSquare.SquareToAlpha(BitboardSquare.MaskToSquare(sq));
+                        if (fromMask > 0) {
+                            fromSquare = BitboardSquare.SquareToAlpha(BitboardSquare.MaskToSquare(fromMask));
                         }
                     }
-                    else if (bpie == Chess.Pieces.WhitePawn) {
+                    else if (piece == Chess.Pieces.WhitePawn) {
                         if (CurrentMove.Capture) {
                             if (CurrentMove.Qualify.Length == 1) {
                                 // The mirror image of the black-pawn case, using right shifts for
                                 // white pawns moving up the board.
                                 if (CurrentMove.Qualify[0] > CurrentMove.Move[0])
-                                    sq = tsq >> 9 & AttackerBoard.Pawns;
+                                    fromMask = toMask >> 9 & AttackerBoard.Pawns;
                                 else
-                                    sq = tsq >> 7 & AttackerBoard.Pawns;
+                                    fromMask = toMask >> 7 & AttackerBoard.Pawns;
                             }
                             else {
-                                sq = tsq >> 7 & AttackerBoard.Pawns;
-                                if (sq == 0)
-                                    sq = tsq >> 9 & AttackerBoard.Pawns;
+                                fromMask = toMask >> 7 & AttackerBoard.Pawns;
+                                if (fromMask == 0)
+                                    fromMask = toMask >> 9 & AttackerBoard.Pawns;
                             }
                         }
                         else {
                             //Regual pawn move
-                            sq = tsq >> 8 & AttackerBoard.Pawns;
-                            if (sq == 0) //pawn double move
+                            fromMask = toMask >> 8 & AttackerBoard.Pawns;
+                            if (fromMask == 0) //pawn double move
                             {
-                                tsq = tsq >> 16;
-                                if ((BitboardSquare.RowOrColm('2') & tsq) > 0)
-                                    sq = tsq & AttackerBoard.Pawns;
+                                toMask = toMask >> 16;
+                                if ((BitboardSquare.RowOrColm('2') & toMask) > 0)
+                                    fromMask = toMask & AttackerBoard.Pawns;
                             }
                         }
-                        if (sq > 0) {
-                            fromSquare = BitboardSquare.SquareToAlpha(BitboardSquare.MaskToSquare(sq));
+                        if (fromMask > 0) {
+                            fromSquare = BitboardSquare.SquareToAlpha(BitboardSquare.MaskToSquare(fromMask));
                         }
                     }
                     else {
@@ -1005,16 +1005,16 @@ namespace Lanrovik.Validation {
                         else {
                             // Moves are generated outward from the target square to find candidate
                             // pieces of the same kind that could have come from there.
-                            moves = StandardMoves.LegalMoves(tsq, bpie, AttackerBoard, AttackedBoard);
-                            sq = moves & AttackerBoard.GetPiece(bpie);
+                            moves = StandardMoves.LegalMoves(toMask, piece, AttackerBoard, AttackedBoard);
+                            fromMask = moves & AttackerBoard.GetPiece(piece);
                             StandardMoves.Pins(AttackedBoard, AttackerBoard, coAttackingPieces);
                             // A pinned knight can never move, so pinned knights are always dropped
                             // from the candidates.
-                            if (bpie == Chess.Pieces.WhiteKnight || bpie == Chess.Pieces.BlackKnight) {
-                                sq = ~AttackerBoard.Pinned & sq;
+                            if (piece == Chess.Pieces.WhiteKnight || piece == Chess.Pieces.BlackKnight) {
+                                fromMask = ~AttackerBoard.Pinned & fromMask;
                             }
                             else {
-                                ulong pinnedSquare = AttackerBoard.Pinned & sq;
+                                ulong pinnedSquare = AttackerBoard.Pinned & fromMask;
                                 if ((pinnedSquare) > 0) {
                                     ulong pinningPiece = StandardMoves.PinningPiece(pinnedSquare, AttackedBoard, AttackerBoard, coAttackingPieces);
                                     if (pinningPiece != 0) {
@@ -1022,30 +1022,30 @@ namespace Lanrovik.Validation {
                                             StandardMoves.DirectAttack(pinnedSquare, AttackerBoard.King);
                                         // A pinned piece stays a candidate only when the target
                                         // lies on the line through the pinning piece and the king.
-                                        if ((tsq & opponentAttack) == 0) {
-                                            sq &= ~(AttackerBoard.Pinned);
+                                        if ((toMask & opponentAttack) == 0) {
+                                            fromMask &= ~(AttackerBoard.Pinned);
                                         }
                                     }
                                     else {
-                                        sq &= ~(AttackerBoard.Pinned);
+                                        fromMask &= ~(AttackerBoard.Pinned);
                                     }
                                 }
                             }
-                            if (sq > 0) {
+                            if (fromMask > 0) {
                                 if (CurrentMove.Qualify.Length == 1)
-                                    sq = sq & BitboardSquare.RowOrColm(CurrentMove.Qualify[0]);
+                                    fromMask = fromMask & BitboardSquare.RowOrColm(CurrentMove.Qualify[0]);
                                 // The origin is set only when exactly one candidate is left.
                                 // Ambiguous or empty input leaves fromSquare null, and the move is
                                 // not played.
-                                if (StandardMoves.CountBits(sq) == 1) {
-                                    fromSquare = BitboardSquare.SquareToAlpha(BitboardSquare.MaskToSquare(sq));
+                                if (StandardMoves.CountBits(fromMask) == 1) {
+                                    fromSquare = BitboardSquare.SquareToAlpha(BitboardSquare.MaskToSquare(fromMask));
                                 }
                             }
                         }
                     }
                 }
                 if (fromSquare != null && toSquare != null)
-                    valid = Move(bpie, fromSquare, toSquare);
+                    valid = Move(piece, fromSquare, toSquare);
                 // The promotion piece belongs to this move only, played or refused.
                 coPromotionPiece = Chess.Pieces.None;
             }
@@ -1069,12 +1069,8 @@ namespace Lanrovik.Validation {
             ChessPosition AttackerBoard = (ChessPosition)coPieceTable[color ? WHITEPIECES : BLACKPIECES];
             ChessPosition AttackedBoard = (ChessPosition)coPieceTable[color ? BLACKPIECES : WHITEPIECES];
 
-            ChessPosition attackerBoard = AttackerBoard;
-            ChessPosition attackedBoard = AttackedBoard;
-
-            StandardMoves.Suppress suppress = default(StandardMoves.Suppress);
-            ulong pubits = 0;
-            ulong ubits = StandardMoves.Attacks(attackerBoard, attackedBoard, suppress, out pubits);
+            ulong pawnMoves = 0;
+            ulong ubits = StandardMoves.Attacks(AttackerBoard, AttackedBoard, StandardMoves.Suppress.GETALL, out pawnMoves);
             BitArray bitArray = new BitArray(64);
             SetBitArray(bitArray, ubits);
             return bitArray;
@@ -1090,7 +1086,7 @@ namespace Lanrovik.Validation {
         public void SetBitArray(BitArray bits, ulong board) {
             for (int index = 0; index < 64; index++) {
                 // Bit 0 of the board goes to index 0, and so on up to bit 63.
-                bits.Set(index, (board & 1) == 1 ? true : false);
+                bits.Set(index, (board & 1) == 1);
                 board >>= 1;
             }
         }

@@ -41,14 +41,14 @@ namespace SkypeGameInfra
             type = MessageType.UNKNOWN;
             data = "";
             // The text is split at the first colon only, so data may itself contain colons.
-            int p = str.IndexOf(":");
+            int colon = str.IndexOf(":");
             // With no colon, or with an empty type before it, the message stays UNKNOWN with empty
             // data; a type this version does not know also leaves it UNKNOWN.
-            if (p > 0)
+            if (colon > 0)
             {
-                string typestr = str.Substring(0, p);
+                string typestr = str.Substring(0, colon);
                 Enum.TryParse(typestr, out type);
-                data = str.Substring(p + 1);
+                data = str.Substring(colon + 1);
             }
         }
 

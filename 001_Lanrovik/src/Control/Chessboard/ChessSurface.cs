@@ -382,12 +382,10 @@ namespace Lanrovik.Control.Chessboard
 
 				IsRedraw = true;
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				// Any exception during generation is swallowed, so a failure can leave the board
 				// partly laid out.
-				string sEx = ex.ToString();
-				sEx.Trim();
 			}
 		}
 
@@ -579,17 +577,17 @@ namespace Lanrovik.Control.Chessboard
 			{
 				// When the active layer is not a drawing layer, reads return 0 and writes are
 				// ignored.
-				int pw = 0;
+				int penWidth = 0;
 
 				switch (coLayers)
 				{
 					case Layers.DrawMid:
 					case Layers.DrawTop:
 						// pen and width is determined by current layer
-						pw = ((DrawingLayer)coCurrentLayer).PenWidth;
+						penWidth = ((DrawingLayer)coCurrentLayer).PenWidth;
 						break;
 				}
-				return pw;
+				return penWidth;
 			}
 			set
 			{

@@ -124,36 +124,36 @@ namespace Lanrovik.Control.Chessboard
 		/// </summary>
 		public override string ToString()
 		{
-			System.Text.StringBuilder mc = new System.Text.StringBuilder();
+			System.Text.StringBuilder notation = new System.Text.StringBuilder();
 			bool append = false;
 			
-			DrawOnMouseEvents mse;
+			DrawOnMouseEvents drawing;
 			
 			foreach (IDrawable canvas in this)
 			{
-				mse = canvas as DrawOnMouseEvents;
+				drawing = canvas as DrawOnMouseEvents;
 
 				// empty by default
-				if (mse != null)
+				if (drawing != null)
 				{
 					// Entries are separated by '/' and have the form name:#html-colour:penwidth,
 					// for example "h:e4:#00008B:4". The name already carries the type and the
 					// squares, which FromString depends on.
 					if (append)
-						mc.Append ("/");
+						notation.Append ("/");
 					else
 						append = true;
 
 					// Highlight colors
-					mc.Append (mse.Name);
-					mc.Append (":");
-					mc.Append (ColorTranslator.ToHtml(mse.Pen.Color));
-					mc.Append (":");
-					mc.Append (mse.Pen.Width);
+					notation.Append (drawing.Name);
+					notation.Append (":");
+					notation.Append (ColorTranslator.ToHtml(drawing.Pen.Color));
+					notation.Append (":");
+					notation.Append (drawing.Pen.Width);
 				}
 			}
 
-			return mc.ToString();
+			return notation.ToString();
 		}
 
 		/// <summary>
@@ -539,19 +539,19 @@ namespace Lanrovik.Control.Chessboard
 		{
 			// chess board surface
 			ChessSurface surface = (ChessSurface) Parent;
-			PieceSquare coSecondSquare = surface.FindPiece (e.X, e.Y);
+			PieceSquare secondSquare = surface.FindPiece (e.X, e.Y);
 			
 			// make sure we hit a square
-			if (coSecondSquare != null && coFirstSquare != null)
+			if (secondSquare != null && coFirstSquare != null)
 			{
 				// make sure it differs from the first square
-				if (!coSecondSquare.Name.Equals(coFirstSquare.Name))
+				if (!secondSquare.Name.Equals(coFirstSquare.Name))
 				{
 					switch (coKey)
 					{
 						case Keys.A:
 							// Draw arrow 
-							Arrow (PenColor, PenWidth, coFirstSquare.Name, coSecondSquare.Name);
+							Arrow (PenColor, PenWidth, coFirstSquare.Name, secondSquare.Name);
 							surface.Control.Invalidate();
 							break;
 

@@ -718,7 +718,7 @@ namespace Lanrovik.Imaging.Draw
             // Null or empty text skips all text drawing.
             if (coText != null && coText.Length > 0)
             {
-                SolidBrush brushText = new SolidBrush(Color.FromArgb((int)0xff, settings.TextColor));
+                SolidBrush brushText = new SolidBrush(Color.FromArgb(0xff, settings.TextColor));
                 StringFormat frmString = new StringFormat();
 
                 frmString.Alignment = StringAlignment.Center;

@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Drives the real engine (phalanx) through the configuration that ships with part 001.
+    /// Drives the real engine (phalanx) through the configuration that ships with Lanrovik.
     /// </summary>
     public class EngineTests
     {
